@@ -1,0 +1,9 @@
+namespace SelmeTix.LicenseCore;
+
+public class FileLicenseConfiguration : LicenseConfiguration
+{
+    public FileLicenseConfiguration()
+    {
+        ReadFormFile(LicenseManager.LicenseFile);
+    }
+}

@@ -1,0 +1,568 @@
+using SelmeTix.Common;
+using SelmeTix.Data;
+using SelmeTix.Data.Model.DashboardModel;
+using SelmeTix.Database.Helpers;
+using SelmeTix.Database.Model;
+using SelmeTix.Database.Services;
+using SelmeTix.Engine;
+using SelmeTix.Formula;
+using SelmeTix.Helpers;
+using SelmeTix.WebClient.Helpers;
+using SelmeTix.WebClient.ViewModels.WidgetViewModel;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.RazorPages;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.Logging;
+using Microsoft.Net.Http.Headers;
+using Microsoft.Win32;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Newtonsoft.Json.Serialization;
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Reflection.Metadata.Ecma335;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+using System.Text.Json.Serialization;
+
+namespace SelmeTix.WebClient.Pages.Ajax
+{
+	/// <summary>
+	/// Lets AJAX posts to OnPostData succeed without sending an antiforgery token.
+	/// </summary>
+	[IgnoreAntiforgeryToken]
+	public class IndexModel : PageModel
+	{
+		readonly AppDbContext _context;
+		readonly IQueryEngine _engine;
+		readonly ILogger<IndexModel> _logger;
+		readonly IFormulaService _formulaService;
+		readonly WidgetContainerViewModel _container;
+		
+		/// <summary>
+		/// Default cap on chart points when the widget sets no TopN.
+		/// </summary>
+		int MAX_CHART_ROW_COUNT = 1000;
+
+		public IndexModel(AppDbContext context, IQueryEngine engine, ILogger<IndexModel> logger, IFormulaService formulaService)
+		{
+			_context = context;
+			_engine = engine;
+			_logger = logger;
+			_formulaService = formulaService;
+			_container = new WidgetContainerViewModel(_context, _logger);
+		}
+
+		public void OnGet()
+		{
+		
+		}
+
+		public IActionResult OnGetClearCash()
+		{
+			_engine.ClearCache();
+			// Queries run again on the next request that needs them.
+			return RedirectToPage("/Dashboard");
+		}
+
+		public IActionResult OnGetHeatQueries()
+		{
+			// Counts every visible widget with a query, so a query shared by several widgets is
+			// run and counted once per widget.
+			int rCount = 0;
+			// Widgets must be included, because their visibility is filtered in memory below.
+			var list = _context.Dashboards.Include(r=>r.Widgets).Where(r => r.Published).ToList();
+			foreach(var d in list)
+			{
+				foreach(var w in d.Widgets.Where(r=>r.IsVisible))
+				{
+					if(w.QueryId!=null)
+					{
+						rCount++;
+						// The query result is discarded; only running the query matters. QueryId
+						// is checked above, so Guid.Empty is never passed.
+						_engine.DataSet(w.QueryId ?? Guid.Empty);
+					}
+				}
+			}
+			// заглушка для разогрева
+			return StatusCode(200, rCount);
+		}
+
+		/// <summary>
+		/// Gives the same result as the GET handler, so the filter can be sent in the request body.
+		/// </summary>
+		public IActionResult OnPostData(Guid id, string? filter)
+		{
+			return OnGetData(id, filter);
+		}
+
+		public IActionResult OnGetData(Guid id, string? filter)
+		{
+			_logger.LogInformation($"OnGetData {id} - start");
+			var dWidget = _context.DashboardWidgets
+									.Include(r => r.Items).ThenInclude(r => r.SourceQueryItem)
+									.Include(r => r.Filters)
+									.FirstOrDefault(r => r.Id == id);
+			// An unknown widget id gives 400, as does a widget type with no case below.
+			if (dWidget == null)
+			{
+				return BadRequest();
+			}
+			var wWidget = new WidgetItemViewModel(_container, dWidget, _formulaService);
+			// The filter must be added before the next line, because QueryFilter is read when the
+			// query runs.
+			wWidget.AddFilter(filter);
+			wWidget.AddData(_engine.DataSet(dWidget.Query, wWidget.Columns, wWidget.QueryFilter));
+
+			_logger.LogInformation($"OnGetData {id} - data { dWidget.Name}");
+			switch (dWidget.WidgetType)
+			{
+				case WidgetType.DictionaryFilter:
+				case WidgetType.PeriodFilter:
+					return GetFilterData(wWidget);
+
+				case WidgetType.LineChart:
+				case WidgetType.BarChart:
+				{
+					Console.WriteLine();
+					return GetChart2Data(wWidget);
+				}
+				case WidgetType.PieChart:
+					return GetPieData(wWidget);
+
+				case WidgetType.ValueWidget:
+					return GetValueData(wWidget);
+
+				case WidgetType.GridWidget:
+					return GetGridData(wWidget);
+
+				case WidgetType.MatrixWidget:
+					return GetMatrixData(wWidget);
+
+				case WidgetType.CardWidget:
+					return GetCardData(wWidget);
+
+				case WidgetType.CustomContent:
+					return GetCustomData(wWidget);
+
+				default:
+					return BadRequest();
+			}
+		}
+
+		public IActionResult GetFilterData(WidgetItemViewModel item)
+		{
+			return Partial("Controls/Widget/Filter_Data", item);
+		}
+
+		public IActionResult GetValueData(WidgetItemViewModel item)
+		{
+			return Partial("Controls/Widget/Value_Data", item);
+		}
+
+		public IActionResult GetGridData(WidgetItemViewModel item)
+		{
+			return Partial("Controls/Widget/Grid_Data", item);
+		}
+
+		public IActionResult GetMatrixData(WidgetItemViewModel item)
+		{
+			return Partial("Controls/Widget/Matrix_Data", item);
+		}
+
+		public IActionResult GetScheduleData(WidgetItemViewModel item)
+		{
+			return Partial("Controls/Widget/Schedule_Data", item);
+		}
+
+		public IActionResult GetCustomData(WidgetItemViewModel item)
+		{
+			return Partial("Controls/Widget/Custom_Data", item);
+		}
+
+		public IActionResult GetSpeedometerData(WidgetItemViewModel item)
+		{
+			var col = item.Items.FirstOrDefault(); // всегда один
+
+			if (col == null)
+			{
+				return new JsonResult(null);
+			}
+
+			var val = item.AggregateColumn(col);
+
+			// The gauge range is fixed at 0 to 100, whatever the value.
+			var res = new { min = 0, max = 100, value = val };
+			return new JsonResult(res);
+		}
+
+		public IActionResult GetChart2Data(WidgetItemViewModel item)
+		{
+			// A chart needs at least an x and a y column; otherwise the response body is JSON
+			// null.
+			if (item.Columns.Count() < 2 || item?.Data == null)
+			{
+				return new JsonResult(null);
+			}
+
+			var cont = new ApexSeriesContainer();
+			// Columns are positional: first is x, second is y, and an optional third splits rows
+			// into series. Items are read by the same index as Columns.
+			cont.xColumn = item.Columns.FirstOrDefault();
+			var _xColumn = item.Items.FirstOrDefault();
+			cont.yColumn = item.Columns.Skip(1).FirstOrDefault();
+			var _yColumn = item.Items.Skip(1).FirstOrDefault();
+
+			cont.zColumn = item.Columns.Skip(2).FirstOrDefault();
+			var _zColumn = item.Items.Skip(2).FirstOrDefault();
+
+			cont.TopN = item.Widget.GetFeatures().TopN ?? MAX_CHART_ROW_COUNT;
+
+			cont.FillSeries(item.Data);
+
+			foreach (var r in item.Data)
+			{
+				try
+				{
+					// A row that fails is logged and skipped, so one bad row does not fail the
+					// whole chart.
+					cont.AddData(r);
+				}
+				catch (Exception x)
+				{
+					_logger.LogError(x, "GetChart2Data - AddData");
+				}
+			}
+
+			cont.SortData();
+			cont.SortSeries();
+
+			cont.PackData();
+
+			// перевод в линию - пока хак
+			if(item.Widget.GetFeatures().MixedChart && cont.series.Count==2)
+			{
+				cont.series[0].type = "column";
+				cont.series[1].type = "line";
+			}
+
+			// формат x
+			if (!string.IsNullOrEmpty(_xColumn.DataFormat))
+			{
+				cont.xaxis = cont.xaxis.Select(x => x = _GetFormatedData(x, _xColumn.DataFormat)).ToList();
+			}
+
+			// формат z
+			if (!string.IsNullOrEmpty(_zColumn?.DataFormat))
+			{
+				for(int sx=0;sx < cont.series.Count;sx++)
+				{
+					// Series are named from z values, so their names take the z format too.
+					cont.series[sx].name = _GetFormatedData(cont.series[sx].name, _zColumn.DataFormat).ToString();
+				}
+				cont.zaxis = cont.zaxis.Select(x => x = _GetFormatedData(x, _zColumn.DataFormat)).ToList();
+			}
+
+			var res = new { series = cont.series, xaxis = cont.xaxis };
+			
+			return new JsonResult(res);
+		}
+
+		/// <summary>
+		/// Matches the format name case-insensitively; a value that no rule matches is returned
+		/// unchanged.
+		/// </summary>
+		private object _GetFormatedData(object? x, string fmt)
+		{
+			if (fmt.ToLower()=="monthname") 
+			{
+				if(Int32.TryParse(x.ToString(), out int month)) 
+				{
+					return new DateTime(2000, month, 1).ToString("MMMM", System.Globalization.CultureInfo.InvariantCulture);
+				}
+			}
+			if (fmt.ToLower() == "monthsname")
+			{
+				if (Int32.TryParse(x.ToString(), out int mon))
+				{
+					return new DateTime(2000, mon, 1).ToString("MMM", System.Globalization.CultureInfo.InvariantCulture);
+				}
+			}
+			if(fmt.ToLower() == "budgettype")
+			{
+				if (x?.ToString()?.ToLower() == "план") return "budget"; 
+				if (x?.ToString()?.ToLower() == "факт") return "actual";
+			}
+			if (fmt.ToLower() == "profittype")
+			{
+				if (x?.ToString()?.ToLower() == "валовая прибыль") return "Gross profit";
+				if (x?.ToString()?.ToLower() == "выручка") return "Revenue";
+				if (x?.ToString()?.ToLower() == "чистая прибыль") return "Net profit";
+			}
+			return x;
+		}
+
+		public IActionResult GetChartData(WidgetItemViewModel item)
+		{
+			bool isSimpleMap = item.Columns.Count() <= 2;
+			int topN = item.Widget.GetFeatures().TopN ?? MAX_CHART_ROW_COUNT;
+
+			JsonObject data = new JsonObject();
+			if(item.Data == null)
+			{
+				return new JsonResult(data);
+			}
+
+			var result = new Dictionary<string, Dictionary<object, double>>();
+			if (item.Data.IsNullOrEmpty() || item.Columns.Count() < 2)
+			{
+				return new JsonResult(result);
+			}
+
+			var col1 = item.Columns.FirstOrDefault();
+			if (col1 == null)
+			{
+				return new JsonResult(result);
+			}
+
+			var col2 = isSimpleMap ? col1 : item.Columns.Skip(1).FirstOrDefault();
+			var col3 = item.Columns.LastOrDefault();
+			var itn3 = item.Items.LastOrDefault();
+			if (col1 == null || col3 == null)
+			{
+				return new JsonResult(result);
+			}
+
+			var xAxis = new Dictionary<object, object>();
+			foreach (DataRow dr in item.Data)
+			{
+				xAxis[dr[col1.Name]] = dr[col1.Name];
+			}
+
+			data["xaxis"] = new JsonArray();
+			foreach (var o in xAxis.OrderBy(r => r.Key.ToSortable()))
+			{
+				(data["xaxis"] as JsonArray).Add(o.Key);
+			}
+
+            var serie = new Dictionary<object, object>();
+
+			if (isSimpleMap)
+			{
+				serie[col3.Title] = "";
+			}
+			else
+			{
+				foreach (DataRow dr in item.Data)
+				{
+					var _val = dr[col2.Name];
+					if (_val != DBNull.Value)
+					{
+						serie[_val] = dr[col2.Name];
+					}
+				}
+			}
+
+			data["series"] = new JsonArray();
+
+			List<KeyValuePair<object, double?>> totals = null;
+
+			foreach (var d in serie.OrderBy(r => r.Key))
+			{
+				var res0 = new Dictionary<object, double?>();
+				foreach (var r in xAxis.OrderBy(r => r.Key.ToSortable()))
+				{
+					// Every x value is pre-seeded with null, so an x with no rows in this series
+					// stays a gap rather than zero.
+					res0[r.Key] = null;
+				}
+				var cash = new Dictionary<object, List<string>>();
+				var cashAvr = new Dictionary<object, int>();
+				foreach (DataRow dr in item.Data)
+				{
+					if (isSimpleMap || dr[col2.Name].ToString() == d.Value.ToString())
+					{
+						var rt = res0[dr[col1.Name]];
+						switch (col3.AggrFunction)
+						{
+							case AiDbColumnAggrFunction.None:
+								res0[dr[col1.Name]] = (rt ?? 0) + 1;
+								break;
+
+							case AiDbColumnAggrFunction.Unique:
+								var uniqueKey = dr.AsString(col3.Name) ?? "";
+								// Counts each distinct value of the last column once per x value;
+								// a null value counts as an empty string.
+								if (!cash.ContainsKey(dr[col1.Name]))
+								{
+									cash[dr[col1.Name]] = new List<string>();
+								}
+								if (cash[dr[col1.Name]].Contains(uniqueKey))
+								{
+									break;
+								}
+								res0[dr[col1.Name]] = (rt ?? 0) + 1;
+								cash[dr[col1.Name]].Add(uniqueKey);
+								break;
+
+							case AiDbColumnAggrFunction.Average:
+								var _val = dr.AsDouble(col3.Name);
+								if (!cashAvr.ContainsKey(dr[col1.Name]))
+								{
+									cashAvr[dr[col1.Name]] = 0;
+								}
+								cashAvr[dr[col1.Name]]++;
+								rt = res0[dr[col1.Name]];
+								if (rt == null)
+								{
+									res0[dr[col1.Name]] = 0;
+								}
+								// Running mean over the rows seen so far for this x value; values
+								// 2, 4, 9 give 2, then (2*1+4)/2=3, then (3*2+9)/3=5.
+								res0[dr[col1.Name]] = (((res0[dr[col1.Name]] * (cashAvr[dr[col1.Name]] - 1)) + _val) / cashAvr[dr[col1.Name]]);
+								break;
+
+							case AiDbColumnAggrFunction.Max:
+								var val = dr.AsDouble(col3.Name);
+								// The first value seeds the comparison with itself.
+								res0[dr[col1.Name]] = Math.Max(val, rt ?? val);
+								break;
+
+                            case AiDbColumnAggrFunction.Min:
+                                var minVal = dr.AsDouble(col3.Name);
+                                res0[dr[col1.Name]] = Math.Min(minVal, rt ?? minVal);
+                                break;
+
+                            default:
+								if (col3.DbType == AiDbType.Guid)
+								{
+									res0[dr[col1.Name]] = (rt ?? 0) + dr.AsDouble(col3.Name);
+								}
+								else
+								{
+									res0[dr[col1.Name]] = (rt ?? 0) + dr.AsInt(col3.Name);
+								}
+								break;
+						}
+					}
+				}
+
+
+				// сортировка по значениям (для Pie)
+				var total = res0.OrderBy(r => r.Key.ToSortable()).Take(topN);
+				if (isSimpleMap)
+				{
+					if(itn3.Sort == AiDbColumnSort.Asc)
+					{
+						total = res0.OrderBy(r => r.Value.ToSortable()).Take(topN);
+					}
+                    if (itn3.Sort == AiDbColumnSort.Desc)
+                    {
+                        total = res0.OrderByDescending(r => r.Value.ToSortable()).Take(topN);
+                    }
+				}
+				JsonObject ser1 = new JsonObject();
+				ser1["name"] = d.Key.ToString() ?? "";
+				ser1["data"] = new JsonArray();
+				data["xaxis"] = new JsonArray();
+				totals = total.ToList();
+				// The x labels are rebuilt from the same ordered pairs, so each label lines up
+				// with its value.
+				foreach (var p in totals)
+				{
+					(ser1["data"] as JsonArray).Add(p.Value);
+					(data["xaxis"] as JsonArray).Add(p.Key);
+				}
+				(data["series"] as JsonArray).Add(ser1);
+				if (string.IsNullOrEmpty(ser1["name"].ToString()))
+				{
+					ser1["name"] = "-";
+				}
+			}
+
+			// сортировка по значениям общая (Bar)
+			if (!isSimpleMap && itn3.Sort == AiDbColumnSort.Asc)
+			{
+				// Orders series by the sum of their data points, with null points counted as 0;
+				// data 1, null, 4 weighs 5.
+				var s1 = (data["series"] as JsonArray).OrderBy(r => _getValueWeight(r)).ToArray();
+				(data["series"] as JsonArray).Clear();
+				data["series"] = new JsonArray(s1);
+			}
+			if (!isSimpleMap && itn3.Sort == AiDbColumnSort.Desc)
+			{
+				var s1 = (data["series"] as JsonArray).OrderByDescending(r => _getValueWeight(r)).ToArray();
+				(data["series"] as JsonArray).Clear();
+				data["series"] = new JsonArray(s1);
+			}
+
+			return new JsonResult(data);
+		}
+
+		private object _getValueWeight(JsonNode node)
+		{
+			if (node is JsonObject)
+			{
+				if ((node as JsonObject).ContainsKey("data"))
+				{
+
+					var v = (node as JsonObject)["data"] as JsonArray;
+					return v.Sum(r => r?.GetValue<double?>() ?? 0);
+				}
+			}
+			return node;
+		}
+
+		public IActionResult GetPieData(WidgetItemViewModel item)
+		{
+			JsonObject json = new JsonObject();
+
+			var result = new Dictionary<string, double>();
+			var col1 = item.Columns.FirstOrDefault();
+			var col3 = item.Columns.LastOrDefault();
+			if (col1 == null || col3 == null)
+			{
+				return new JsonResult(json);
+			}
+			var keyColumnName = col1.Name;
+			var dataColumnName = col3.Name;
+			var itn3 = item.Items.LastOrDefault();
+
+			// Группировать и отсортировать данные в статистике
+			var data = item.Data.Where(row => !string.IsNullOrEmpty(row.AsString(keyColumnName))).GroupBy(
+				row => row.AsString(keyColumnName),
+				row => row,
+				(key, g) => new { key, sum = g.Sum(t => t.AsDouble(dataColumnName)) }
+			).ToList();
+
+			// Uses the sort of the last item; with no sort, slices are ordered by label.
+			if (itn3.Sort == AiDbColumnSort.Asc)
+			{
+				data = data.OrderBy(r => r.sum).ToList();
+			}
+			else if (itn3.Sort == AiDbColumnSort.Desc)
+			{
+				data = data.OrderByDescending(r => r.sum).ToList();
+			}
+			else
+			{
+				data = data.OrderBy(r => r.key).ToList();
+			}
+
+			// Labels and series are each serialized to a JSON string and stored as a string value,
+			// so the client receives text that must be parsed again, not nested arrays.
+			json["labels"] = JsonConvert.SerializeObject(data.Select(r => r.key).ToList());
+			json["series"] = JsonConvert.SerializeObject(data.Select(r => r.sum).ToList());
+
+			return new JsonResult(json);
+		}
+
+		public IActionResult GetCardData(WidgetItemViewModel item)
+		{
+			return Partial("Controls/Widget/Card_Data", item);
+		}
+	}
+}
