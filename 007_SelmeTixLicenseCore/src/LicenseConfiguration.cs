@@ -77,7 +77,7 @@ public class LicenseConfiguration : ILicenseConfiguration
     {
         var baseDate = new DateTime(2020, 1, 2);
 
-        if (!OperatingSystem.IsWindows())
+        if (Environment.OSVersion.Platform != PlatformID.Win32NT)
         {
             return false;
         }
