@@ -79,7 +79,11 @@ namespace Ralvelor.ServiceKit.FileLogger
             try
             {
                 if (logLevel >= _logLevel)
+                {
                     LogMessageToFile(logLevel, exception, message);
+                    if (logLevel >= LogLevel.Error)
+                        SendErrorSafe(logLevel, exception, message);
+                }
             }
             catch
             {

@@ -18,7 +18,7 @@ namespace Ralvelor.ServiceKit.Helpers
             return result;
         }
 
-        public static double getDouble(String value, double defaultValue)
+        public static double getDouble(this String value, double defaultValue)
         {
             if (double.TryParse(value, NumberStyles.Any, CultureInfo.CurrentCulture, out var result) == false &&
                 double.TryParse(value, NumberStyles.Any, CultureInfo.GetCultureInfo("ru-RU"), out result) == false &&

@@ -15,7 +15,7 @@ namespace Ralvelor.ServiceKit.Helpers
             }
         }
 
-        public static void FillFromRequest<T>(this T entity, HttpRequest request, string[] excludedFields)
+        public static void FillFromRequest<T>(this T entity, HttpRequest request, params string[] excludedFields)
         {
             string prefix = entity.GetType().Name;
 

@@ -2,13 +2,14 @@ using Ralvelor.ServiceKit.TelegramBotService.Configuration;
 using Microsoft.Extensions.Logging;
 using System;
 using System.Threading.Tasks;
+using Ralvelor.ServiceKit.EmailService;
 using Telegram.Bot;
 using Telegram.Bot.Types;
 using Telegram.Bot.Types.Enums;
 
 namespace Ralvelor.ServiceKit.TelegramBotService
 {
-    public class TelegramBotSender : ITelegramBotSender
+    public class TelegramBotSender : ITelegramBotSender, IEmailSender
     {
         private readonly ITelegramBotConfiguration _telegramBotConfiguration;
         private readonly ILogger<TelegramBotSender> _logger;
@@ -24,7 +25,7 @@ namespace Ralvelor.ServiceKit.TelegramBotService
             _logger.LogInformation($"Отправка сообщения в telegram: {text}");
             // A new client is built on each call, so a changed Token takes effect on the next
             // send.
-            var _client = new TelegramBotClient(_telegramBotConfiguration.Token);
+            var _client = new TelegramBotClient(new TelegramBotClientOptions(_telegramBotConfiguration.Token, _telegramBotConfiguration.BaseUrl));
 
             foreach (var chatid in _telegramBotConfiguration.Charts)
             {
@@ -32,7 +33,7 @@ namespace Ralvelor.ServiceKit.TelegramBotService
                 // chats still receive the message.
                 try
                 {
-                    await _client.SendTextMessageAsync(chatid, text);
+                    await _client.SendMessage(chatid, text);
                     _logger.LogInformation($"Отправка сообщения в telegram-чат {chatid} успешно выполнена");
                 }
                 catch (Exception ex)
@@ -62,6 +63,15 @@ namespace Ralvelor.ServiceKit.TelegramBotService
             {
                 _logger.LogError(ex, $"Ошибка отправки уведомления в telegram");
             }
+        }
+
+        /// <summary>
+        /// Lets the bot stand in for e-mail (the file logger's error reports): the address is not
+        /// used, subject and message go to every chat as one text.
+        /// </summary>
+        public Task SendAsync(string email, string subject, string message)
+        {
+            return SendTextSafeAsync(subject + "\n" + message);
         }
 
         public void SendTextSafe(string text)
