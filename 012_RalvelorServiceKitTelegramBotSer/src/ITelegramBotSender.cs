@@ -1,12 +1,13 @@
 using System.Threading.Tasks;
+using Ralvelor.ServiceKit.EmailService;
 
 namespace Ralvelor.ServiceKit.TelegramBotService
 {
     /// <summary>
     /// Sends one text to every configured chat; the Safe variants log and swallow errors instead of
-    /// throwing.
+    /// throwing. As an IEmailSender it takes the file logger's error reports (Startup passes it to AddFile).
     /// </summary>
-    public interface ITelegramBotSender
+    public interface ITelegramBotSender : IEmailSender
     {
         Task SendTextAsync(string text);
 

@@ -2,14 +2,13 @@ using Ralvelor.ServiceKit.TelegramBotService.Configuration;
 using Microsoft.Extensions.Logging;
 using System;
 using System.Threading.Tasks;
-using Ralvelor.ServiceKit.EmailService;
 using Telegram.Bot;
 using Telegram.Bot.Types;
 using Telegram.Bot.Types.Enums;
 
 namespace Ralvelor.ServiceKit.TelegramBotService
 {
-    public class TelegramBotSender : ITelegramBotSender, IEmailSender
+    public class TelegramBotSender : ITelegramBotSender
     {
         private readonly ITelegramBotConfiguration _telegramBotConfiguration;
         private readonly ILogger<TelegramBotSender> _logger;

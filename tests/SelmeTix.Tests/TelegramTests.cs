@@ -9,7 +9,7 @@ namespace SelmeTix.Tests
 {
     public class TelegramTests
     {
-        private static TelegramBotSender Sender(BotApiStub stub, params string[] chats) =>
+        private static ITelegramBotSender Sender(BotApiStub stub, params string[] chats) =>
             new TelegramBotSender(new TelegramBotConfiguration { Token = "123456:test-token", BaseUrl = stub.BaseUrl, Charts = chats.ToList() },
                 NullLogger<TelegramBotSender>.Instance);
 
