@@ -1,6 +1,5 @@
 using SelmeTix.Data.Model.SourceModel;
 using SelmeTix.Database.Model;
-using SelmeTix.Database.Structs;
 using System.Data;
 
 namespace SelmeTix.Engine;

@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.Linq;
 using SelmeTix.Data;
 using SelmeTix.Data.Model.SourceModel;
+using SelmeTix.Database;
 using SelmeTix.Database.Helpers;
 using SelmeTix.Database.Model;
 using SelmeTix.Engine.Engines;
@@ -110,7 +111,7 @@ namespace SelmeTix.Engine
                 //logger
                 _database.logger.LogTrace($"{stopWacthGuid} DataSet:: {id} ({queryName}): loaded - {stopwatch.ElapsedMilliseconds}ms");
                 // we need to fill measures and calculated attrs
-                if (options.SchemeMode != AiDbTableSchemeMode.None)
+                if (options.SchemeMode != AiDbTableSchemeMode.OnlyDbColumns)
                 {
                     //logger
                     _database.logger.LogTrace($"{stopWacthGuid} DataSet:: {id} ({queryName}): FillMeasures start - {stopwatch.ElapsedMilliseconds}ms");
@@ -170,7 +171,7 @@ namespace SelmeTix.Engine
             List<AiDbFormulaContainer> formulas = new List<AiDbFormulaContainer>();
             foreach (AiDbColumn column in dataset.Scheme)
             {
-                if (column.ColumnType == AiDbColumnType.Calculated)
+                if (column.ColumnType == AiDbColumnType.Formula)
                 {
                     // Matches only the first non-deleted attribute with the column's name;
                     // calculated columns without such an attribute, or without a formula
@@ -323,8 +324,8 @@ namespace SelmeTix.Engine
             // cols definition
             switch (options.SchemeMode)
             {
-                case AiDbTableSchemeMode.AutoAll:
-                case AiDbTableSchemeMode.AutoAllWithForcedAttrs:
+                case AiDbTableSchemeMode.OnlyDbColumns:
+                case AiDbTableSchemeMode.Recalculated:
                     foreach (DataColumn column in columns)
                     {
                         scheme.Add(new AiDbColumn()
@@ -376,9 +377,9 @@ namespace SelmeTix.Engine
             // and it is a DateTime. Everything else is a dimension.
             if (columns.Count == 1 && column.DataType == typeof(DateTime))
             {
-                return AiDbColumnType.DateColumn;
+                return AiDbColumnType.Calendar;
             }
-            return AiDbColumnType.Dimension;
+            return AiDbColumnType.Measure;
         }
 
         private AiDbType _ColumnGetType(string name, DataColumnCollection columns)
@@ -412,7 +413,7 @@ namespace SelmeTix.Engine
                     return AiDbType.Integer;
                 case "Double":
                 case "Decimal":
-                    return AiDbType.Number;
+                    return AiDbType.Double;
                 case "DateTime":
                     return AiDbType.DateTime;
                 case "String":
@@ -447,6 +448,7 @@ namespace SelmeTix.Engine
             // Unknown drivers get an EmptyQueryEngine rather than an exception.
             return driver switch
             {
+                SourceDriver.SQLServer => new SQLQueryEngine(),
                 SourceDriver.PostgreSQL => new PostgreSQLQueryEngine(),
                 SourceDriver.CSV => new CsvQueryEngine(),
                 SourceDriver.Excel => new ExcelQueryEngine(),

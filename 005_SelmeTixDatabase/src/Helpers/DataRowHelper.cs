@@ -60,7 +60,7 @@ public static class DataRowHelper
       return Convert.ToString(row[column]) ?? def;
    }
 
-   public static string AsStringForCompare(this DataRow row, string column, string def)
+   public static string AsStringForCompare(this DataRow row, string column, string def = "")
    {
       // Dates are turned into yyyy-MM-dd so that comparisons ignore the time and culture.
       if (row[column].GetType() == typeof(DateTime))

@@ -19,5 +19,7 @@ namespace SelmeTix.Database.Model
         Measure,
         [Display(Name = "Формула")]
         Formula,
+        [Display(Name = "Гео")]
+        Geo,
     }
 }

@@ -63,7 +63,7 @@ public class CsvQueryEngine : IProviderQueryEngine
                     switch (type)
                     {
                         case AiDbType.Date:
-                        case AiDbType.Datetime:
+                        case AiDbType.DateTime:
                             try
                             {
                                 // TransformationRule holds the date pattern; when it is absent the
@@ -79,14 +79,14 @@ public class CsvQueryEngine : IProviderQueryEngine
                             }
 
                             break;
-                        case AiDbType.Int:
+                        case AiDbType.Integer:
                             {
                                 // A value that fails to parse leaves the cell DBNull.
                                 if (int.TryParse(rows[i], out var val))
                                     dr[i] = val;
                                 break;
                             }
-                        case AiDbType.Number:
+                        case AiDbType.Double:
                             {
                                 // The current culture is tried first, then invariant with any
                                 // number style, so "1.5" still parses under a comma-decimal

@@ -451,17 +451,17 @@ public class DashboardWidgetItem : DictionaryEntry
     {
         get
         {
-            // Matching ignores case, and null or any unknown text maps to NONE. "AVG" maps to MSR
-            // and "UNIQUES" to UCNT, so the stored text differs from the enum names.
+            // Matching ignores case, and null or any unknown text maps to None. "AVG" maps to Avg
+            // and "UNIQUES" to Uniques.
             return Aggregate?.ToUpper() switch
             {
-                "SUM" => AiDbColumnAggrFunction.SUM,
-                "AVG" => AiDbColumnAggrFunction.MSR,
-                "MIN" => AiDbColumnAggrFunction.MIN,
-                "MAX" => AiDbColumnAggrFunction.MAX,
-                "COUNT" => AiDbColumnAggrFunction.CNT,
-                "UNIQUES" => AiDbColumnAggrFunction.UCNT,
-                _ => AiDbColumnAggrFunction.NONE
+                "SUM" => AiDbColumnAggrFunction.Sum,
+                "AVG" => AiDbColumnAggrFunction.Avg,
+                "MIN" => AiDbColumnAggrFunction.Min,
+                "MAX" => AiDbColumnAggrFunction.Max,
+                "COUNT" => AiDbColumnAggrFunction.Count,
+                "UNIQUES" => AiDbColumnAggrFunction.Uniques,
+                _ => AiDbColumnAggrFunction.None
             };
         }
     }
