@@ -107,7 +107,7 @@ namespace SelmeTix.Engine
                 //logger
                 _database.logger.LogTrace($"{stopWacthGuid} DataSet:: {id} ({queryName}): loading... - {stopwatch.ElapsedMilliseconds}ms");
                 // create table
-                var t = _database.LoadTable(queryName, table, DataSetScheme(query, table.Columns, options));
+                var t = _database.LoadTable(queryName, table, DataSetScheme(query, table.Columns, options), options);
                 //logger
                 _database.logger.LogTrace($"{stopWacthGuid} DataSet:: {id} ({queryName}): loaded - {stopwatch.ElapsedMilliseconds}ms");
                 // we need to fill measures and calculated attrs
@@ -220,6 +220,7 @@ namespace SelmeTix.Engine
                 {        
                     // Evaluation runs after CalculateRowCalendar, so formulas can refer to
                     // calendar columns.
+                    AiDbDataSetHelper.CalculateRowFormula(dataset, formula);
                     _formulaService.EvaluateDataTable(dataset.DataTable, formula.CalculatedColumn.GetColumn(), formula.FormulaText);
                 }
 
@@ -427,15 +428,15 @@ namespace SelmeTix.Engine
             if (query is not null)
             {
                 // On an expired license the row limit is lowered to at most 1000. A higher limit
-                // already set is replaced, and a lower one is kept. The caller's options object is
-                // changed in place.
+                // already set, or none (0), is replaced, and a lower one is kept. The caller's
+                // options object is changed in place.
                 if (_licenseManager.IsExpired())
                 {
                     if (options is null)
                     {
                         options = new AiDbTableOptions();
                     }
-                    options.MaxRow = Math.Min(options.MaxRow, 1000);
+                    options.MaxRow = options.MaxRow == 0 ? 1000 : Math.Min(options.MaxRow, 1000);
                 }
                 IProviderQueryEngine engine = GetQueryEngine(query.Source.Connector.Driver, options);
                 return engine.DataTable(query, options);

@@ -31,6 +31,8 @@ public class CsvQueryEngine : IProviderQueryEngine
         {
             try
             {
+                // Code pages such as 1251 come from the code pages provider on .NET.
+                Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
                 if (int.TryParse(query.Source.Connector.CodePage, out var cp))
                     encoding = Encoding.GetEncoding(cp);
                 else
