@@ -163,6 +163,14 @@ public class QueryEngineTests : IDisposable
         Assert.Equal(15.5m, ds.Sum(r => (decimal)r["Pg.amount"]));
         Assert.Equal(new[] { AiDbType.String, AiDbType.Double, AiDbType.Integer }, ds.Scheme.Select(c => c.DbType));
         Assert.Equal(AiDbColumnType.Calendar, engine.DataSet(days.Id, options).Scheme.Single().ColumnType);
+
+        var names = Query("QtyNames", SourceDriver.Memory, q => q.Data = Json(new[] { "Id", "Name" }, new[] { "1", "one" }, new[] { "2", "two" }), null,
+            Attr("QtyNames.Id", AiDbColumnType.Key), Attr("QtyNames.Name", AiDbColumnType.Value));
+        var qty = Attr("Pg.qty", AiDbColumnType.Measure);
+        qty.MeasureId = names.Id;
+        q.Attrs.Add(qty);
+        _context.SaveChanges();
+        Assert.Equal(new[] { "two", "one" }, Engine().DataSet(q.Id).Select(r => r["Pg.qty"]));
     }
 
     [Fact]
