@@ -3,7 +3,6 @@ using SelmeTix.Data;
 using SelmeTix.Data.Model.DashboardModel;
 using SelmeTix.Database.Helpers;
 using SelmeTix.Database.Model;
-using SelmeTix.Database.Services;
 using SelmeTix.Engine;
 using SelmeTix.Formula;
 using SelmeTix.Helpers;
@@ -105,6 +104,7 @@ namespace SelmeTix.WebClient.Pages.Ajax
 			var dWidget = _context.DashboardWidgets
 									.Include(r => r.Items).ThenInclude(r => r.SourceQueryItem)
 									.Include(r => r.Filters)
+									.Include(r => r.Query)
 									.FirstOrDefault(r => r.Id == id);
 			// An unknown widget id gives 400, as does a widget type with no case below.
 			if (dWidget == null)
@@ -120,32 +120,32 @@ namespace SelmeTix.WebClient.Pages.Ajax
 			_logger.LogInformation($"OnGetData {id} - data { dWidget.Name}");
 			switch (dWidget.WidgetType)
 			{
-				case WidgetType.DictionaryFilter:
-				case WidgetType.PeriodFilter:
+				case WidgetType.Filter:
+				case WidgetType.FilterMulty:
 					return GetFilterData(wWidget);
 
-				case WidgetType.LineChart:
-				case WidgetType.BarChart:
+				case WidgetType.Line:
+				case WidgetType.Bar:
 				{
 					Console.WriteLine();
 					return GetChart2Data(wWidget);
 				}
-				case WidgetType.PieChart:
+				case WidgetType.Pie:
 					return GetPieData(wWidget);
 
-				case WidgetType.ValueWidget:
-					return GetValueData(wWidget);
+				case WidgetType.Value:
+					return dWidget.GetFeatures().WidgetSubType == "Speedometer" ? GetSpeedometerData(wWidget) : GetValueData(wWidget);
 
-				case WidgetType.GridWidget:
-					return GetGridData(wWidget);
+				case WidgetType.Grid:
+					return dWidget.GetFeatures().WidgetSubType == "Schedule" ? GetScheduleData(wWidget) : GetGridData(wWidget);
 
-				case WidgetType.MatrixWidget:
+				case WidgetType.Matrix:
 					return GetMatrixData(wWidget);
 
-				case WidgetType.CardWidget:
+				case WidgetType.Card:
 					return GetCardData(wWidget);
 
-				case WidgetType.CustomContent:
+				case WidgetType.Custom:
 					return GetCustomData(wWidget);
 
 				default:
@@ -392,7 +392,7 @@ namespace SelmeTix.WebClient.Pages.Ajax
 								res0[dr[col1.Name]] = (rt ?? 0) + 1;
 								break;
 
-							case AiDbColumnAggrFunction.Unique:
+							case AiDbColumnAggrFunction.Uniques:
 								var uniqueKey = dr.AsString(col3.Name) ?? "";
 								// Counts each distinct value of the last column once per x value;
 								// a null value counts as an empty string.
@@ -408,7 +408,7 @@ namespace SelmeTix.WebClient.Pages.Ajax
 								cash[dr[col1.Name]].Add(uniqueKey);
 								break;
 
-							case AiDbColumnAggrFunction.Average:
+							case AiDbColumnAggrFunction.Avg:
 								var _val = dr.AsDouble(col3.Name);
 								if (!cashAvr.ContainsKey(dr[col1.Name]))
 								{
@@ -437,7 +437,7 @@ namespace SelmeTix.WebClient.Pages.Ajax
                                 break;
 
                             default:
-								if (col3.DbType == AiDbType.Guid)
+								if (col3.DbType == AiDbType.Double)
 								{
 									res0[dr[col1.Name]] = (rt ?? 0) + dr.AsDouble(col3.Name);
 								}

@@ -1,3 +1,4 @@
+[assembly: global::Microsoft.AspNetCore.Razor.Hosting.RazorCompiledItemAttribute(typeof(SelmeTix.WebClient.Pages.Controls.Widget.Pages_Controls_Widget_Speedometer), @"mvc.1.0.view", @"/Pages/Controls/Widget/Speedometer.cshtml")]
 namespace SelmeTix.WebClient.Pages.Controls.Widget
 {
 #line default
@@ -35,7 +36,6 @@ using SelmeTix.Data.Model.DashboardModel;
 #nullable disable
 #nullable restore
 #line 4 "/Pages/Controls/Widget/Speedometer.cshtml"
-using SelmeTix.Data.Model.QueryModel;
 
 #line default
 #line hidden

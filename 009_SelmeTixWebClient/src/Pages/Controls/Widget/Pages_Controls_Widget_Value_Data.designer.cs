@@ -1,3 +1,4 @@
+[assembly: global::Microsoft.AspNetCore.Razor.Hosting.RazorCompiledItemAttribute(typeof(SelmeTix.WebClient.Pages.Controls.Widget.Pages_Controls_Widget_Value_Data), @"mvc.1.0.view", @"/Pages/Controls/Widget/Value_Data.cshtml")]
 namespace SelmeTix.WebClient.Pages.Controls.Widget
 {
 #line default
@@ -35,7 +36,6 @@ using SelmeTix.Data.Model.DashboardModel;
 #nullable disable
 #nullable restore
 #line 4 "/Pages/Controls/Widget/Value_Data.cshtml"
-using SelmeTix.Data.Model.QueryModel;
 
 #line default
 #line hidden
@@ -138,13 +138,13 @@ using SelmeTix.Database.Model
         AiDbColumn clmn = Model.Columns.FirstOrDefault();
         switch (clmn.AggrFunction)
         {
-            case AiDbColumnAggrFunction.COUNT:
+            case AiDbColumnAggrFunction.Count:
                 Total = Model.Data.Count(r => r[clmn.Name] != null && r[clmn.Name] != DBNull.Value);
                 break;
-            case AiDbColumnAggrFunction.COUNT_DISTINCT:
+            case AiDbColumnAggrFunction.Uniques:
                 Total = Model.Data.Select(r => r[clmn.Name]).Distinct().Count();
                 break;
-            case AiDbColumnAggrFunction.SUM:
+            case AiDbColumnAggrFunction.Sum:
             default:
                 Total = AiDbDataSetHelper.Sum(Model.Data, r => r.AsDouble(clmn.Name));
                 break;

@@ -13,7 +13,6 @@ namespace SelmeTix.WebClient.Pages.Controls.Widget
     using global::Microsoft.AspNetCore.Mvc.Rendering;
     using global::Microsoft.AspNetCore.Mvc.ViewFeatures;
     using global::SelmeTix.WebClient.Helpers;
-    using global::SelmeTix.WebClient.Extensions;
     using global::SelmeTix.WebClient;
     using global::Microsoft.AspNetCore.Mvc.Localization;
     using global::SelmeTix.Data;
