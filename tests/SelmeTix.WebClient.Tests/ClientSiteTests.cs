@@ -58,6 +58,16 @@ public class ClientSiteTests : IClassFixture<SiteFixture>
         Assert.Equal(expected, await _site.DataText(widget));
     }
 
+    [Theory]
+    [InlineData(null)]
+    [InlineData("text")]
+    public async Task Data_UnknownWidgetOrTypeWithoutDataIsBadRequest(string? widget)
+    {
+        var id = widget == null ? Guid.NewGuid() : _site[widget];
+        var response = await _site.Client().GetAsync($"/Ajax/Index?handler=Data&id={id}");
+        Assert.Equal(HttpStatusCode.BadRequest, response.StatusCode);
+    }
+
     [Fact]
     public async Task Speedometer_MinMaxValue()
     {
