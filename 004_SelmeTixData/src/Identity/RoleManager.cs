@@ -31,7 +31,7 @@ namespace SelmeTix.Data.Identity
                 EmailConfirmed = true
             };
 
-            string UserPWD = "<ADMIN_PASSWORD>";
+            string UserPWD = serviceProvider.GetRequiredService<Microsoft.Extensions.Configuration.IConfiguration>()["AdminPassword"];
             // The check is by email, not user name, so any user holding this email blocks
             // creation.
             var _user = await UserManager.FindByEmailAsync("support@software.example");
