@@ -19,8 +19,8 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Localization;
 using Microsoft.Extensions.Logging;
-using ServiceKit.EmailService;
-using ServiceKit.FileLogger;
+using Ralvelor.ServiceKit.EmailService;
+using Ralvelor.ServiceKit.FileLogger;
 using System;
 using System.Globalization;
 using Ralvelor.ServiceKit.TelegramBotService;
@@ -51,7 +51,10 @@ namespace SelmeTix
 
                   services.AddDbContext<AppDbContext>(options =>
                   {
-                        options.UseSqlServer(Configuration.GetConnectionString("DefaultConnection").ParsePath());
+                        if (LicenseManager.IsSQLite)
+                              options.UseSqlite(Configuration.GetConnectionString("DefaultConnection").ParsePath());
+                        else
+                              options.UseSqlServer(Configuration.GetConnectionString("DefaultConnection").ParsePath());
                   }, ServiceLifetime.Scoped, ServiceLifetime.Scoped);
 
                   services.AddDatabaseDeveloperPageExceptionFilter();
@@ -120,7 +123,7 @@ namespace SelmeTix
             {
                   // File logging is wired to the bot sender, so logged entries can also reach the
                   // bot's chats.
-                  loggerFactory.AddFile(Configuration.GetSection("Logger"),telegramSender);
+                  loggerFactory.AddFile(Configuration.GetSection("Logger"), (IEmailSender)telegramSender);
                   var _logger = loggerFactory.CreateLogger("FileLogger");
 
 
@@ -164,9 +167,13 @@ namespace SelmeTix
                   app.UseAuthentication();
                   app.UseAuthorization();
 
-                  // Blocks until the roles exist, so the first request already sees them. An
-                  // exception here stops the site from starting.
-                  RoleManager.CreateRoles(serviceProvider).Wait();
+                  // Blocks until the schema and the roles exist, so the first request already sees
+                  // them. An exception here stops the site from starting.
+                  using (var scope = serviceProvider.CreateScope())
+                  {
+                        scope.ServiceProvider.GetRequiredService<AppDbContext>().Database.EnsureCreated();
+                        RoleManager.CreateRoles(scope.ServiceProvider).Wait();
+                  }
 
                   app.UseEndpoints(endpoints =>
                   {

@@ -1,0 +1,9 @@
+namespace SelmeTix.WebAdmin.Helpers
+{
+      /// <summary>
+      /// Marker for the data annotation strings.
+      /// </summary>
+      public class DataResource
+      {
+      }
+}
