@@ -7,7 +7,6 @@ using SelmeTix.Data;
 using SelmeTix.Data.Model.DashboardModel;
 using SelmeTix.WebAdmin.ViewModels.DashboardModel;
 
-using SelmeTix.Engine.Api;
 using System.Web;
 using System.Linq.Expressions;
 using System.Text.Json;

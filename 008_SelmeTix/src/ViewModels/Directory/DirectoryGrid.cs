@@ -9,8 +9,8 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Primitives;
 using System.Linq.Expressions;
 using System.Reflection;
-using static SelmeTix.Data.Model.DashboardModel;
-using static SelmeTix.Data.Model.SourceModel;
+using SelmeTix.Data.Model.DashboardModel;
+using SelmeTix.Data.Model.SourceModel;
 
 namespace SelmeTix.ViewModels.Directory
 {

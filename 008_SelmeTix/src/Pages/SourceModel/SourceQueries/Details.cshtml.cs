@@ -60,13 +60,13 @@ namespace SelmeTix.WebAdmin.Pages.SourceModel.SourceQueries
 
         public async Task<IActionResult> OnGetDbPreview(Guid id)
         {
-            var res = await Preview(id, AiDbTableSchemeMode.Db);
+            var res = await Preview(id, AiDbTableSchemeMode.OnlyDbColumns);
             return res;
         }
 
         public async Task<IActionResult> OnGetSchemePreview(Guid id)
         {
-            var res = await Preview(id, AiDbTableSchemeMode.Scheme);
+            var res = await Preview(id, AiDbTableSchemeMode.ColumnsFromQuery);
             return res;
         }
 
@@ -106,13 +106,13 @@ namespace SelmeTix.WebAdmin.Pages.SourceModel.SourceQueries
                 _query.ClearCache();
                 RawData = _query.DataSet(id, new AiDbTableOptions
                 {
-                    SchemeMode = AiDbTableSchemeMode.Db,
+                    SchemeMode = AiDbTableSchemeMode.OnlyDbColumns,
                     FromCache = false,
                     MaxRow = 1
                 });
                 PreviewData = _query.DataSet(id, new AiDbTableOptions
                 {
-                    SchemeMode = AiDbTableSchemeMode.Scheme,
+                    SchemeMode = AiDbTableSchemeMode.ColumnsFromQuery,
                     FromCache = false,
                     MaxRow = 1
                 });
@@ -146,9 +146,9 @@ namespace SelmeTix.WebAdmin.Pages.SourceModel.SourceQueries
             }    
             if (!isChecked && queryAttr == null)
             {
-                var tp = AiDbColumnType.String;
-                if (!SourceQuery.Attrs.Any(r => !r.IsDeleted && r.AttrType == AiDbColumnType.Number))
-                    tp = AiDbColumnType.Number;
+                var tp = AiDbColumnType.Measure;
+                if (!SourceQuery.Attrs.Any(r => !r.IsDeleted && r.AttrType == AiDbColumnType.Data))
+                    tp = AiDbColumnType.Data;
                 else if (!SourceQuery.Attrs.Any(r => !r.IsDeleted && r.AttrType == AiDbColumnType.Geo))
                     tp = AiDbColumnType.Geo;
                 SourceQuery.Attrs.Add(new SourceQueryAttr

@@ -4,11 +4,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using Ralvelor.ServiceKit.Helpers;
 using SelmeTix.Data;
-using SelmeTix.Data.Common;
 using SelmeTix.Data.Model.Common;
-using SelmeTix.Data.Model.PipelineModel;
 using SelmeTix.Data.Model.SourceModel;
-using SelmeTix.Data.Model.TargetModel;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.RazorPages;
@@ -18,7 +15,6 @@ using Microsoft.Extensions.Logging;
 using SelmeTix.Engine;
 
 using SelmeTix.WebAdmin.Pages.Common;
-using ClientDatabaseDataSource = SelmeTix.Data.Model.SourceModel.ClientDatabaseDataSource;
 
 namespace SelmeTix.WebAdmin.Pages.SourceModel.SourceQueries
 {

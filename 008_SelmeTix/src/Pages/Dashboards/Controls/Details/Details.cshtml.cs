@@ -2,10 +2,12 @@ using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Razor.Hosting;
 
+[assembly: RazorCompiledItem(typeof(SelmeTix.WebAdmin.Pages.Dashboards.Controls.Details.Pages_Dashboards_Controls_Details_Scripts), "mvc.1.0.view", "/Pages/Dashboards/Controls/Details/Scripts.cshtml")]
+
 namespace SelmeTix.WebAdmin.Pages.Dashboards.Controls.Details {
 [RazorCompiledItemMetadataAttribute("Identifier", "/Pages/Dashboards/Controls/Details/Scripts.cshtml")]
 [CreateNewOnMetadataUpdate]
-internal sealed class Pages_Dashboards_Controls_Details_Scripts : Microsoft.AspNetCore.Mvc.Razor.RazorPage<SelmeTix.WebAdmin.Pages.Dashboards.Controls.Details.DetailsModel> {
+internal sealed class Pages_Dashboards_Controls_Details_Scripts : Microsoft.AspNetCore.Mvc.Razor.RazorPage<SelmeTix.WebAdmin.Pages.Dashboards.DetailsModel> {
 	public override async Task ExecuteAsync() {
 		WriteLiteral("\r\n");
 		// The checkbox is disabled before submit so a second click cannot post the row again.
@@ -63,7 +65,7 @@ internal sealed class Pages_Dashboards_Controls_Details_Scripts : Microsoft.AspN
 		private set;
 	}
 	[Microsoft.AspNetCore.Mvc.Razor.Internal.RazorInject]
-	public Microsoft.AspNetCore.Mvc.Rendering.IHtmlHelper<SelmeTix.WebAdmin.Pages.Dashboards.Controls.Details.DetailsModel> Html {
+	public Microsoft.AspNetCore.Mvc.Rendering.IHtmlHelper<SelmeTix.WebAdmin.Pages.Dashboards.DetailsModel> Html {
 		get;
 		private set;
 	}

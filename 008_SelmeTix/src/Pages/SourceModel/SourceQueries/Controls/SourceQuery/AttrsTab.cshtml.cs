@@ -7,6 +7,8 @@ using Microsoft.Extensions.Localization;
 using System.Linq;
 using System.Threading.Tasks;
 
+[assembly: Microsoft.AspNetCore.Razor.Hosting.RazorCompiledItem(typeof(SelmeTix.WebAdmin.Pages.SourceModel.SourceQueries.Controls.SourceQuery.AttrsTab), "mvc.1.0.view", "/Pages/SourceModel/SourceQueries/Controls/SourceQuery/AttrsTab.cshtml")]
+
 namespace SelmeTix.WebAdmin.Pages.SourceModel.SourceQueries.Controls.SourceQuery
 {
     public class AttrsTab : RazorPage<DetailsModel>
