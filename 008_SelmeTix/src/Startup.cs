@@ -123,7 +123,7 @@ namespace SelmeTix
             {
                   // File logging is wired to the bot sender, so logged entries can also reach the
                   // bot's chats.
-                  loggerFactory.AddFile(Configuration.GetSection("Logger"), (IEmailSender)telegramSender);
+                  loggerFactory.AddFile(Configuration.GetSection("Logger"),telegramSender);
                   var _logger = loggerFactory.CreateLogger("FileLogger");
 
 
