@@ -14,8 +14,10 @@ namespace SelmeTix.WinAgent
             // see https://aka.ms/applicationconfiguration
             ApplicationConfiguration.Initialize();
             // This blocks until Application.Exit from the Exit menu. The form stays hidden, so
-            // only the tray icon appears.
-            Application.Run(new SelmeTixManager());
+            // only the tray icon appears. It is no main form: Mono ticks the status timer only
+            // once a main form has loaded, and this one never shows before a double-click. The
+            // form, and with it the tray icon, is disposed when the loop ends.
+            using (new SelmeTixManager()) Application.Run();
         }
     }
 }

@@ -38,7 +38,7 @@ namespace SelmeTix.WinAgent
 
         private void InitializeTrayIcon()
         {
-            NotifyIcon trayIcon = new NotifyIcon()
+            NotifyIcon trayIcon = new NotifyIcon(components)
             {
                 Visible = true,
                 Text = "SelmeTix " + SystemInfo.SystemVersion,
