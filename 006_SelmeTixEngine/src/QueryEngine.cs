@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.Linq;
 using SelmeTix.Data;
 using SelmeTix.Data.Model.SourceModel;
+using SelmeTix.Database;
 using SelmeTix.Database.Helpers;
 using SelmeTix.Database.Model;
 using SelmeTix.Engine.Engines;
@@ -106,11 +107,11 @@ namespace SelmeTix.Engine
                 //logger
                 _database.logger.LogTrace($"{stopWacthGuid} DataSet:: {id} ({queryName}): loading... - {stopwatch.ElapsedMilliseconds}ms");
                 // create table
-                var t = _database.LoadTable(queryName, table, DataSetScheme(query, table.Columns, options));
+                var t = _database.LoadTable(queryName, table, DataSetScheme(query, table.Columns, options), options);
                 //logger
                 _database.logger.LogTrace($"{stopWacthGuid} DataSet:: {id} ({queryName}): loaded - {stopwatch.ElapsedMilliseconds}ms");
                 // we need to fill measures and calculated attrs
-                if (options.SchemeMode != AiDbTableSchemeMode.None)
+                if (options.SchemeMode != AiDbTableSchemeMode.OnlyDbColumns)
                 {
                     //logger
                     _database.logger.LogTrace($"{stopWacthGuid} DataSet:: {id} ({queryName}): FillMeasures start - {stopwatch.ElapsedMilliseconds}ms");
@@ -170,7 +171,7 @@ namespace SelmeTix.Engine
             List<AiDbFormulaContainer> formulas = new List<AiDbFormulaContainer>();
             foreach (AiDbColumn column in dataset.Scheme)
             {
-                if (column.ColumnType == AiDbColumnType.Calculated)
+                if (column.ColumnType == AiDbColumnType.Formula)
                 {
                     // Matches only the first non-deleted attribute with the column's name;
                     // calculated columns without such an attribute, or without a formula
@@ -219,6 +220,7 @@ namespace SelmeTix.Engine
                 {        
                     // Evaluation runs after CalculateRowCalendar, so formulas can refer to
                     // calendar columns.
+                    AiDbDataSetHelper.CalculateRowFormula(dataset, formula);
                     _formulaService.EvaluateDataTable(dataset.DataTable, formula.CalculatedColumn.GetColumn(), formula.FormulaText);
                 }
 
@@ -323,8 +325,8 @@ namespace SelmeTix.Engine
             // cols definition
             switch (options.SchemeMode)
             {
-                case AiDbTableSchemeMode.AutoAll:
-                case AiDbTableSchemeMode.AutoAllWithForcedAttrs:
+                case AiDbTableSchemeMode.OnlyDbColumns:
+                case AiDbTableSchemeMode.Recalculated:
                     foreach (DataColumn column in columns)
                     {
                         scheme.Add(new AiDbColumn()
@@ -376,9 +378,9 @@ namespace SelmeTix.Engine
             // and it is a DateTime. Everything else is a dimension.
             if (columns.Count == 1 && column.DataType == typeof(DateTime))
             {
-                return AiDbColumnType.DateColumn;
+                return AiDbColumnType.Calendar;
             }
-            return AiDbColumnType.Dimension;
+            return AiDbColumnType.Measure;
         }
 
         private AiDbType _ColumnGetType(string name, DataColumnCollection columns)
@@ -412,7 +414,7 @@ namespace SelmeTix.Engine
                     return AiDbType.Integer;
                 case "Double":
                 case "Decimal":
-                    return AiDbType.Number;
+                    return AiDbType.Double;
                 case "DateTime":
                     return AiDbType.DateTime;
                 case "String":
@@ -426,15 +428,15 @@ namespace SelmeTix.Engine
             if (query is not null)
             {
                 // On an expired license the row limit is lowered to at most 1000. A higher limit
-                // already set is replaced, and a lower one is kept. The caller's options object is
-                // changed in place.
+                // already set, or none (0), is replaced, and a lower one is kept. The caller's
+                // options object is changed in place.
                 if (_licenseManager.IsExpired())
                 {
                     if (options is null)
                     {
                         options = new AiDbTableOptions();
                     }
-                    options.MaxRow = Math.Min(options.MaxRow, 1000);
+                    options.MaxRow = options.MaxRow == 0 ? 1000 : Math.Min(options.MaxRow, 1000);
                 }
                 IProviderQueryEngine engine = GetQueryEngine(query.Source.Connector.Driver, options);
                 return engine.DataTable(query, options);
@@ -447,6 +449,7 @@ namespace SelmeTix.Engine
             // Unknown drivers get an EmptyQueryEngine rather than an exception.
             return driver switch
             {
+                SourceDriver.SQLServer => new SQLQueryEngine(),
                 SourceDriver.PostgreSQL => new PostgreSQLQueryEngine(),
                 SourceDriver.CSV => new CsvQueryEngine(),
                 SourceDriver.Excel => new ExcelQueryEngine(),
