@@ -30,7 +30,7 @@ namespace SelmeTix.WinAgent.Tests
 
         // The tests below need the published layout (publish.sh: dist/) and a display (Xvfb).
         private static readonly string Dist = Environment.GetEnvironmentVariable("SELMETIX_DIST")
-            ?? Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../dist"));
+            ?? Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(AgentTests).Assembly.Location), "../../../../../dist"));
 
         [Fact]
         public void ClientMenuStartsAndStopsClientSite()
