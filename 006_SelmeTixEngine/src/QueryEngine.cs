@@ -95,7 +95,7 @@ namespace SelmeTix.Engine
                 foreach (DataColumn dataColumn in table.Columns)
                 {
                     // The caption keeps the bare column name before the name is prefixed, and the
-                    // AutoAll schemes use it as the column title.
+                    // OnlyDbColumns and Recalculated schemes use it as the column title.
                     dataColumn.Caption = dataColumn.ColumnName;
                 }
                 foreach (DataColumn dataColumn in table.Columns)
@@ -316,8 +316,8 @@ namespace SelmeTix.Engine
         }
 
         /// <summary>
-        /// AutoAll modes describe every loaded column. All other modes list the query's non-deleted
-        /// attributes, including attributes with no matching loaded column.
+        /// OnlyDbColumns and Recalculated describe every loaded column. All other modes list the
+        /// query's non-deleted attributes, including attributes with no matching loaded column.
         /// </summary>
         public AiDbDataSetScheme DataSetScheme(SourceQuery query, DataColumnCollection columns, AiDbTableOptions options)
         {
