@@ -73,8 +73,12 @@ public class QueryEngineTests : IDisposable
         new[] { "2023-03-05", "North", "20" }, new[] { "2022-12-05", "South", "-5" },
     };
 
-    static AiDbColumnCollection Columns(params (string name, AiDbColumnAggrFunction aggr)[] cols) =>
-        new(cols.Select(c => new AiDbColumn { Name = c.name, Title = c.name, DbType = c.name.EndsWith("Amount") ? AiDbType.Double : AiDbType.String, AggrFunction = c.aggr }));
+    static AiDbColumnCollection Columns(params (string name, AiDbColumnAggrFunction aggr)[] cols)
+    {
+        var columns = new AiDbColumnCollection();
+        columns.AddRange(cols.Select(c => new AiDbColumn { Name = c.name, Title = c.name, DbType = c.name.EndsWith("Amount") ? AiDbType.Double : AiDbType.String, AggrFunction = c.aggr }));
+        return columns;
+    }
 
     [Fact]
     public void MemorySource_GivesRowsByQueryColumn_HonoursMaxRow_AndCapsAt1000WithoutLicence()

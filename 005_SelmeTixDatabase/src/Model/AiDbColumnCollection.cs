@@ -7,12 +7,5 @@ namespace SelmeTix.Database.Model
     /// </summary>
     public class AiDbColumnCollection : List<AiDbColumn>
     {
-        public AiDbColumnCollection()
-        {
-        }
-
-        public AiDbColumnCollection(IEnumerable<AiDbColumn> columns) : base(columns)
-        {
-        }
     }
 }

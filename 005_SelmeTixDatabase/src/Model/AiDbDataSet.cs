@@ -67,17 +67,9 @@ namespace SelmeTix.Database.Model
             return GetEnumerator();
         }
 
-        /// <summary>
-        /// An empty dataset with this one's columns and scheme.
-        /// </summary>
-        private AiDbDataSet _Empty()
-        {
-            return new AiDbDataSet(Database, Name, DataTable.Clone(), new AiDbDataSetScheme(Scheme.Name, Scheme));
-        }
-
         public IAiDbDataSet Where(Func<DataRow, bool> predicate)
         {
-            var result = _Empty();
+            var result = new AiDbDataSet(Database, Name, DataTable.Clone(), new AiDbDataSetScheme(Scheme.Name, Scheme));
             foreach (DataRow row in DataTable.Rows)
             {
                 if (predicate(row))
