@@ -1,3 +1,4 @@
+using Ralvelor.ServiceKit.Helpers;
 using SelmeTix.Data;
 using SelmeTix.Data.Model.Common;
 using SelmeTix.Data.Model.SourceModel;
@@ -42,6 +43,40 @@ namespace SelmeTix.WebAdmin.Pages.Common
             entity.IsDeleted = true;
             await _context.SaveChangesAsync();
             return RedirectToPage();
+        }
+    }
+
+    /// <summary>
+    /// Creates (no id) or edits one entity; the form posts its fields as "{type name}.{field}".
+    /// </summary>
+    public class CommonItemPageModel<T> : CommonPageModel where T : BaseEditedEntity, new()
+    {
+        public CommonItemPageModel(AppDbContext context, ILogger<CommonPageModel> logger) : base(context, logger)
+        {
+        }
+
+        public T Item { get; set; }
+
+        public async Task<IActionResult> OnGetAsync(Guid? id)
+        {
+            Item = await _context.Set<T>().FirstOrDefaultAsync(r => r.Id == id) ?? new T();
+            return Page();
+        }
+
+        public async Task<IActionResult> OnPostAsync(Guid? id)
+        {
+            var item = await _context.Set<T>().FirstOrDefaultAsync(r => r.Id == id);
+            if (item == null)
+                _context.Add(item = new T());
+
+            item.FillFromRequest(Request, typeof(T).Name + ".Id");
+            await _context.SaveChangesAsync();
+            return RedirectToPage(new { id = item.Id });
+        }
+
+        public override async Task<BaseEditedEntity?> GetEntityAsync(Guid? id)
+        {
+            return await _context.Set<T>().FirstOrDefaultAsync(r => r.Id == id);
         }
     }
 

@@ -1,11 +1,7 @@
-using Ralvelor.ServiceKit.Helpers;
 using SelmeTix.Data;
-using SelmeTix.Data.Model.Common;
 using SelmeTix.Data.Model.DashboardModel;
 using SelmeTix.WebAdmin.Pages.Common;
 using Microsoft.AspNetCore.Authorization;
-using Microsoft.AspNetCore.Mvc;
-using Microsoft.EntityFrameworkCore;
 
 namespace SelmeTix.WebAdmin.Pages.Dashboards.Templates
 {
@@ -13,34 +9,10 @@ namespace SelmeTix.WebAdmin.Pages.Dashboards.Templates
     /// Creates (no id) or edits a dashboard template; dashboards name it in their Template field.
     /// </summary>
     [Authorize]
-    public class ItemModel : CommonPageModel
+    public class ItemModel : CommonItemPageModel<DashboardTemplate>
     {
         public ItemModel(AppDbContext context, ILogger<CommonPageModel> logger) : base(context, logger)
         {
-        }
-
-        public DashboardTemplate Item { get; set; }
-
-        public async Task<IActionResult> OnGetAsync(Guid? id)
-        {
-            Item = await _context.DashboardTemplates.FirstOrDefaultAsync(r => r.Id == id) ?? new DashboardTemplate();
-            return Page();
-        }
-
-        public async Task<IActionResult> OnPostAsync(Guid? id)
-        {
-            var item = await _context.DashboardTemplates.FirstOrDefaultAsync(r => r.Id == id);
-            if (item == null)
-                _context.Add(item = new DashboardTemplate());
-
-            item.FillFromRequest(Request, "DashboardTemplate.Id");
-            await _context.SaveChangesAsync();
-            return RedirectToPage(new { id = item.Id });
-        }
-
-        public override async Task<BaseEditedEntity?> GetEntityAsync(Guid? id)
-        {
-            return await _context.DashboardTemplates.FirstOrDefaultAsync(r => r.Id == id);
         }
     }
 }
