@@ -23,9 +23,6 @@ namespace SelmeTix.WebClient.Pages.Account
         [BindProperty]
         public string Password { get; set; }
 
-        [BindProperty]
-        public bool RememberMe { get; set; }
-
         public string ReturnUrl { get; set; }
         public string Error { get; set; }
 
@@ -36,7 +33,7 @@ namespace SelmeTix.WebClient.Pages.Account
 
         public async Task<IActionResult> OnPostAsync(string returnUrl = null)
         {
-            var result = await _signInManager.PasswordSignInAsync(UserName ?? "", Password ?? "", RememberMe, lockoutOnFailure: false);
+            var result = await _signInManager.PasswordSignInAsync(UserName ?? "", Password ?? "", false, lockoutOnFailure: false);
             if (result.Succeeded)
             {
                 return LocalRedirect(Url.IsLocalUrl(returnUrl) ? returnUrl : "/");

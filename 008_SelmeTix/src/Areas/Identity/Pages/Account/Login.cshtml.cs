@@ -26,9 +26,6 @@ namespace SelmeTix.WebAdmin.Areas.Identity.Pages.Account
         [BindProperty, Required, DataType(DataType.Password), Display(Name = "Пароль")]
         public string Password { get; set; }
 
-        [BindProperty, Display(Name = "Запомнить меня")]
-        public bool RememberMe { get; set; }
-
         public string ReturnUrl { get; set; }
 
         public void OnGet(string returnUrl = null)
@@ -42,7 +39,7 @@ namespace SelmeTix.WebAdmin.Areas.Identity.Pages.Account
             if (!ModelState.IsValid)
                 return Page();
 
-            var result = await _signInManager.PasswordSignInAsync(UserName, Password, RememberMe, lockoutOnFailure: false);
+            var result = await _signInManager.PasswordSignInAsync(UserName, Password, false, lockoutOnFailure: false);
             if (!result.Succeeded)
             {
                 ModelState.AddModelError(string.Empty, "Invalid login attempt.");
