@@ -45,6 +45,7 @@ public class SourceTests
         {
             Assert.Equal(HttpStatusCode.Redirect, response.StatusCode);
             Assert.Equal(HttpStatusCode.OK, (await client.GetAsync("/SourceModel/SourceQueries")).StatusCode);
+            Assert.Equal(HttpStatusCode.OK, (await client.GetAsync("/Identity/Account/Manage")).StatusCode);
         }
         else
         {
