@@ -38,13 +38,16 @@ namespace SelmeTix.WinAgent
 
         private void InitializeTrayIcon()
         {
-            NotifyIcon trayIcon = new NotifyIcon(components)
+            NotifyIcon trayIcon = new NotifyIcon()
             {
                 Visible = true,
                 Text = "SelmeTix " + SystemInfo.SystemVersion,
                 Icon = new Icon($"Resources/logo.ico")
             };
 
+            // Added here, not through NotifyIcon(components), which Mono does not add to the container:
+            // disposing the form disposes the icon.
+            components.Add(trayIcon);
             trayIcon.DoubleClick += new EventHandler(this.OnIconClick);
 
             trayIcon.ContextMenuStrip = contextMenuTrayIcon;

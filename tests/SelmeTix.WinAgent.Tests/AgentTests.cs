@@ -52,9 +52,12 @@ namespace SelmeTix.WinAgent.Tests
         }
 
         [Fact]
-        public void ExitEndsBothSites()
+        public void ExitEndsBothSites_AndDisposingTheAgentDisposesItsTrayIcon()
         {
             var agent = NewAgent();
+            var components = (System.ComponentModel.IContainer)typeof(SelmeTixManager).GetField("components", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(agent);
+            bool iconDisposed = false;
+            components.Components.OfType<NotifyIcon>().Single().Disposed += (s, e) => iconDisposed = true;
             Invoke(agent, "timerCheckStatusShow");
             Item(agent, "menuClientStart").PerformClick();
             Item(agent, "menuAdminStart").PerformClick();
@@ -64,6 +67,9 @@ namespace SelmeTix.WinAgent.Tests
 
             Assert.True(WaitFor(() => Process.GetProcessesByName("SelmeTix.WebClient").Length
                 + Process.GetProcessesByName("SelmeTix.WebAdmin").Length == 0));
+            // As Program's using does once the loop ends; on Mono an undisposed icon failed later in its finalizer.
+            agent.Dispose();
+            Assert.True(iconDisposed);
         }
 
         private static SelmeTixManager NewAgent()
