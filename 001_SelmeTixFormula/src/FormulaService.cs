@@ -4,6 +4,7 @@ using System;
 using System.Data;
 using System.Globalization;
 using System.Linq;
+using System.Text.RegularExpressions;
 
 namespace SelmeTix.Formula
 {
@@ -97,10 +98,11 @@ namespace SelmeTix.Formula
             }
 
             DataRow currentRow = null;
-            // Dots in column names are swapped for underscores before parsing and swapped back on
-            // lookup, so "Sales.Total" maps to Sales_Total and back; a column name that really
-            // contains "_" would not be found.
-            Expression expression = new Expression(formula.TrimStart('=').Replace(".", "_"));
+            // Dots in column names (after a name that begins with a letter) are swapped for
+            // underscores before parsing and swapped back on lookup, so "Sales.Total" maps to
+            // Sales_Total and back while a number such as 1.2 stays a number; a column name that
+            // really contains "_" would not be found.
+            Expression expression = new Expression(Regex.Replace(formula.TrimStart('='), @"(?<=\b[\p{L}_]\w*)\.", "_"));
             expression.EvaluateParameter += delegate (string name, ParameterArgs args)
             {
                 string cleanName = name.Replace("_", ".");

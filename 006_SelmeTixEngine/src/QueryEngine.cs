@@ -428,14 +428,11 @@ namespace SelmeTix.Engine
             if (query is not null)
             {
                 // On an expired license the row limit is lowered to at most 1000. A higher limit
-                // already set, or none (0), is replaced, and a lower one is kept. The caller's
-                // options object is changed in place.
+                // already set, or none (0), is replaced, and a lower one is kept. The cap goes on a
+                // copy, so the caller's options, stored with the table, still match its next request.
                 if (_licenseManager.IsExpired())
                 {
-                    if (options is null)
-                    {
-                        options = new AiDbTableOptions();
-                    }
+                    options = new AiDbTableOptions { MaxRow = options?.MaxRow ?? 0, FromCache = options?.FromCache ?? true, SchemeMode = options?.SchemeMode ?? AiDbTableSchemeMode.ColumnsFromQuery };
                     options.MaxRow = options.MaxRow == 0 ? 1000 : Math.Min(options.MaxRow, 1000);
                 }
                 IProviderQueryEngine engine = GetQueryEngine(query.Source.Connector.Driver, options);

@@ -21,7 +21,7 @@ namespace SelmeTix.Engine
         }
 
         /// <summary>
-        /// The key is the query id plus each condition's key and values in order. The same
+        /// The key is the query id plus each condition's type, key and values in order. The same
         /// conditions in a different order give a different key.
         /// </summary>
         internal string Hash(SourceQuery query, QueryFilter filter)
@@ -31,7 +31,7 @@ namespace SelmeTix.Engine
             {
                 foreach(QueryFilter.Condition condition in filter.Conditions)
                 {
-                    result = result + "|" + condition.Key.ToString() + "|" + String.Join(",", condition.Values);
+                    result = result + "|" + condition.ConditionType + "|" + condition.Key.ToString() + "|" + String.Join(",", condition.Values);
                 }
             }
             return result;

@@ -195,17 +195,19 @@ public class QueryEngineTests : IDisposable
     }
 
     [Theory]
-    [InlineData(2, true, AiDbTableSchemeMode.ColumnsFromQuery, null, false)]
-    [InlineData(1, true, AiDbTableSchemeMode.ColumnsFromQuery, null, true)]
-    [InlineData(2, false, AiDbTableSchemeMode.ColumnsFromQuery, null, true)]
-    [InlineData(2, true, AiDbTableSchemeMode.OnlyDbColumns, null, true)]
-    [InlineData(2, true, AiDbTableSchemeMode.ColumnsFromQuery, 0, true)]
-    public void LoadedTable_IsReusedOnlyForSameMaxRowAndSchemeWithinLifetime(int maxRow, bool fromCache, AiDbTableSchemeMode mode, int? lifetime, bool reloaded)
+    [InlineData(2, 2, true, AiDbTableSchemeMode.ColumnsFromQuery, null, false)]
+    [InlineData(0, 0, true, AiDbTableSchemeMode.ColumnsFromQuery, null, false)]
+    [InlineData(2, 1, true, AiDbTableSchemeMode.ColumnsFromQuery, null, true)]
+    [InlineData(2, 0, true, AiDbTableSchemeMode.ColumnsFromQuery, null, true)]
+    [InlineData(2, 2, false, AiDbTableSchemeMode.ColumnsFromQuery, null, true)]
+    [InlineData(2, 2, true, AiDbTableSchemeMode.OnlyDbColumns, null, true)]
+    [InlineData(2, 2, true, AiDbTableSchemeMode.ColumnsFromQuery, 0, true)]
+    public void LoadedTable_IsReusedOnlyForSameMaxRowAndSchemeWithinLifetime(int loadedMaxRow, int maxRow, bool fromCache, AiDbTableSchemeMode mode, int? lifetime, bool reloaded)
     {
         var q = Sales(Rows);
         q.CacheLifetime = lifetime;
         var engine = Engine();
-        engine.DataSet(q.Id, new AiDbTableOptions { MaxRow = 2 });
+        engine.DataSet(q.Id, new AiDbTableOptions { MaxRow = loadedMaxRow });
         q.Data = Json(new[] { "Date", "Region", "Amount" }, new[] { "2024-01-01", "West", "1" });
 
         var ds = engine.DataSet(q.Id, new AiDbTableOptions { MaxRow = maxRow, FromCache = fromCache, SchemeMode = mode });
@@ -229,6 +231,9 @@ public class QueryEngineTests : IDisposable
         q.Attrs.Add(Formula("Sales.PrevYear", AiDbFormula.Value_PrevYear, q.Attrs[2]));
         q.Attrs.Add(Formula("Sales.Year", AiDbFormula.Date_Year, q.Attrs[0]));
         q.Attrs.Add(Formula("Sales.Double", AiDbFormula.Custom, q.Attrs[2], "=[Sales.Amount] * 2"));
+        q.Attrs.Add(Formula("Sales.Tax", AiDbFormula.Custom, q.Attrs[2], "=[Sales.Amount] * 1.2"));
+        q.Attrs.Add(Formula("Sales.TaxText", AiDbFormula.Custom, q.Attrs[2], "=Sales.Amount * 1.2"));
+        q.Attrs.Last().DataType = AiDbType.String;
         _context.SaveChanges();
 
         var rows = Engine().DataSet(q.Id).OrderBy(r => Convert.ToDateTime(r["Sales.Date"])).ThenBy(r => r.AsDouble("Sales.PrevYear")).ToList();
@@ -242,6 +247,8 @@ public class QueryEngineTests : IDisposable
         Assert.Equal(new object[] { 2022, 2023, 2023, 2024 }, rows.Select(r => r["Sales.Year"]));
         Assert.Equal(new object[] { 2022, 2023, 2023, 2024 }, rows.Select(r => r["Calendar.Year"]));
         Assert.Equal(new[] { 1000.0, 1400, 0, 0 }, rows.Select(r => r.AsDouble("Sales.Double")));
+        Assert.Equal(new[] { 600.0, 840, 0, 0 }, rows.Select(r => Math.Round(r.AsDouble("Sales.Tax"), 6)));
+        Assert.Equal(new[] { 600.0, 840, 0, 0 }, rows.Select(r => Math.Round(r.AsDouble("Sales.TaxText"), 6)));
     }
 
     [Theory]
@@ -302,6 +309,9 @@ public class QueryEngineTests : IDisposable
         var engine = Engine();
         var columns = Columns(("Sales.Region", 0));
         QueryFilter North() => new(q) { Conditions = { new() { Key = "Sales.Region", Values = { "North" } } } };
+        QueryFilter Since(QueryFilter.ConditionType type) => new(q) { Conditions = { new() { ConditionType = type, Key = "Sales.Date", Values = { "2023-03-05" } } } };
+        Assert.Equal(1, engine.DataSet(q, columns, Since(QueryFilter.ConditionType.GreaterThanOrEqual)).Count);
+        Assert.Equal(3, engine.DataSet(q, columns, Since(QueryFilter.ConditionType.LessThan)).Count);
         Assert.Equal(3, engine.DataSet(q, columns, North()).Count);
         q.Data = Json(new[] { "Date", "Region", "Amount" }, new[] { "2024-01-01", "North", "1" });
 
