@@ -96,7 +96,7 @@ document.dashboardManager = {
 
 // The grid's download button: the table's rows as a CSV file.
 function fnExcelReport(tableId) {
-    const rows = Array.from(document.querySelectorAll('#' + tableId + ' .page-table-row'));
+    const rows = Array.from(document.getElementById(tableId).querySelectorAll('.page-table-row'));
     const csv = rows.map(r => Array.from(r.children).filter(c => c.tagName === 'DIV')
         .map(c => '"' + c.innerText.trim().replace(/"/g, '""') + '"').join(';')).join('\r\n');
     const link = document.createElement('a');
