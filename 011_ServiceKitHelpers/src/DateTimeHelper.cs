@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 
 namespace ServiceKit.Helpers
 {
@@ -92,6 +93,22 @@ namespace ServiceKit.Helpers
             }
 
             return PassedFrom(dtSince.GetValueOrDefault());
+        }
+
+        /// <summary>
+        /// Возвращает количество лет/месяцев/дней/часов/минут с указанной даты
+        /// </summary>
+        /// <param name="dtSince"></param>
+        /// <returns></returns>
+        public static string PassedFrom(this DateTime dtSince)
+        {
+            var span = DateTimeSpan.CompareDates(dtSince, DateTime.Now);
+            var parts = new (int? Value, string Unit)[]
+            {
+                (_NullIfZero(span.Years), "г."), (_NullIfZero(span.Months), "мес."), (_NullIfZero(span.Days), "дн."),
+                (_NullIfZero(span.Hours), "ч."), (_NullIfZero(span.Minutes), "мин.")
+            };
+            return string.Join(" ", parts.Where(p => p.Value.HasValue).Select(p => $"{p.Value} {p.Unit}"));
         }
 
         /// <summary>

@@ -3,6 +3,7 @@ using System.Globalization;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Primitives;
 using Ralvelor.ServiceKit.Helpers;
+using ServiceKit.Helpers;
 
 namespace SelmeTix.Tests
 {
@@ -69,6 +70,16 @@ namespace SelmeTix.Tests
 
             var error = Assert.Throws<Exception>(() => new Contract().FillFromRequest(request));
             Assert.Contains("Количество", error.Message);
+        }
+
+        [Fact]
+        public void PassedFrom_YearsMonthsDays()
+        {
+            var since = DateTime.Now.AddDays(-3).AddMonths(-1).AddYears(-2);
+
+            Assert.Equal("2 г. 1 мес. 3 дн.", since.PassedFrom());
+            Assert.Equal("2 г. 1 мес. 3 дн.", ((DateTime?)since).PassedFrom());
+            Assert.Equal("", ((DateTime?)null).PassedFrom());
         }
     }
 }
