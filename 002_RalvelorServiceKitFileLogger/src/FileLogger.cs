@@ -19,6 +19,12 @@ namespace Ralvelor.ServiceKit.FileLogger
 
         private LogLevel _logLevel = LogLevel.Information;
 
+        /// <summary>
+        /// Set while an error report is being sent and flowing with that call, so an entry the sender
+        /// logs on the way (its own failure) is written to the file but not reported again.
+        /// </summary>
+        private static readonly System.Threading.AsyncLocal<bool> _sending = new System.Threading.AsyncLocal<bool>();
+
         public FileLogger(IConfigurationSection config, IEmailSender emailSender)
         {
             this.config = config;
@@ -81,7 +87,7 @@ namespace Ralvelor.ServiceKit.FileLogger
                 if (logLevel >= _logLevel)
                 {
                     LogMessageToFile(logLevel, exception, message);
-                    if (logLevel >= LogLevel.Error)
+                    if (logLevel >= LogLevel.Error && !_sending.Value)
                         SendErrorSafe(logLevel, exception, message);
                 }
             }
@@ -104,7 +110,15 @@ namespace Ralvelor.ServiceKit.FileLogger
                 $"<hr />StackTrace: <br />" +
                 RawHtmlString(exception.StackTrace);
 
-            await emailSender.SendAsync(config["DeveloperEmail"], "Перехват ошибки приложения " + instance, body);
+            _sending.Value = true;
+            try
+            {
+                await emailSender.SendAsync(config["DeveloperEmail"], "Перехват ошибки приложения " + instance, body);
+            }
+            catch
+            {
+                // A report that fails never ends the process (an async void would rethrow it).
+            }
         }
 
         private static string RawHtmlString(object obj)
