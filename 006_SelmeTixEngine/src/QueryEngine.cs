@@ -432,8 +432,11 @@ namespace SelmeTix.Engine
                 // copy, so the caller's options, stored with the table, still match its next request.
                 if (_licenseManager.IsExpired())
                 {
-                    options = new AiDbTableOptions { MaxRow = options?.MaxRow ?? 0, FromCache = options?.FromCache ?? true, SchemeMode = options?.SchemeMode ?? AiDbTableSchemeMode.ColumnsFromQuery };
-                    options.MaxRow = options.MaxRow == 0 ? 1000 : Math.Min(options.MaxRow, 1000);
+                    if (options is null)
+                    {
+                        options = new AiDbTableOptions();
+                    }
+                    options = new AiDbTableOptions { MaxRow = options.MaxRow == 0 ? 1000 : Math.Min(options.MaxRow, 1000), FromCache = options.FromCache, SchemeMode = options.SchemeMode };
                 }
                 IProviderQueryEngine engine = GetQueryEngine(query.Source.Connector.Driver, options);
                 return engine.DataTable(query, options);
