@@ -66,7 +66,7 @@ namespace Ralvelor.ServiceKit.Helpers
 
         public static string Sortable(this decimal value)
         {
-            return String.Format("D15", value);
+            return String.Format("{0:000000000000000.00}", value);
         }
 
         public static string DisplayTerm(int? termY, int? termM, string def = "")

@@ -61,19 +61,23 @@ namespace Ralvelor.ServiceKit.Helpers
                         prop.SetValue(obj, null);
                 }
                 else
-                if (prop.PropertyType == typeof(Boolean) | prop.PropertyType.BaseType == typeof(Boolean))
+                if (prop.PropertyType == typeof(Boolean) | prop.PropertyType == typeof(Boolean?))
                 {
                     prop.SetValue(obj, ConvertHelper.getBoolean(field));
                 }
                 else
-                if (prop.PropertyType == typeof(Enum) || prop.PropertyType.BaseType == typeof(Enum))
+                if (prop.PropertyType == typeof(Enum) || (Nullable.GetUnderlyingType(prop.PropertyType) ?? prop.PropertyType).BaseType == typeof(Enum))
                 {
-                    if (prop.PropertyType.IsEnum)
+                    var enumType = Nullable.GetUnderlyingType(prop.PropertyType) ?? prop.PropertyType;
+                    if (enumType.IsEnum)
                     {
-                        if (field.Value.Count > 0)
-                            prop.SetValue(obj, Enum.Parse(prop.PropertyType, field.Value[0]));
+                        if (string.IsNullOrEmpty(field.Value.ToString()))
+                            prop.SetValue(obj, null);
                         else
-                            prop.SetValue(obj, Enum.Parse(prop.PropertyType, field.Value));
+                        if (field.Value.Count > 0)
+                            prop.SetValue(obj, Enum.Parse(enumType, field.Value[0]));
+                        else
+                            prop.SetValue(obj, Enum.Parse(enumType, field.Value));
                     }
                 }
                 else

@@ -42,7 +42,7 @@ namespace SelmeTix.WinAgent
             {
                 Visible = true,
                 Text = "SelmeTix " + SystemInfo.SystemVersion,
-                Icon = new Icon($"Resources/logo.ico")
+                Icon = new Icon(Path.Combine(Path.GetDirectoryName(GetType().Assembly.Location), "Resources/logo.ico"))
             };
 
             // Added here, not through NotifyIcon(components), which Mono does not add to the container:

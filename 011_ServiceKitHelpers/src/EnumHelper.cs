@@ -44,7 +44,7 @@ namespace ServiceKit.Helpers
         public static string DisplayName(this Enum enumValue)
         {
             var attr = enumValue.GetAttribute<DisplayAttribute>();
-            return attr.Name;
+            return attr?.Name;
         }
     }
 }

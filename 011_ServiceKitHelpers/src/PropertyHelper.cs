@@ -112,11 +112,16 @@ namespace ServiceKit.Helpers
                 {
                     pi.SetValue(obj, ConvertHelper.getBoolean(field));
                 }
-                else if (pi.PropertyType == typeof(Enum) || pi.PropertyType.BaseType == typeof(Enum))
+                else if (pi.PropertyType == typeof(Enum) || (Nullable.GetUnderlyingType(pi.PropertyType) ?? pi.PropertyType).BaseType == typeof(Enum))
                 {
-                    if (pi.PropertyType.IsEnum)
+                    var enumType = Nullable.GetUnderlyingType(pi.PropertyType) ?? pi.PropertyType;
+                    if (String.IsNullOrEmpty(field.Value.ToString()))
                     {
-                        pi.SetValue(obj, Enum.Parse(pi.PropertyType, (string)field.Value));
+                        pi.SetValue(obj, null);
+                    }
+                    else if (enumType.IsEnum)
+                    {
+                        pi.SetValue(obj, Enum.Parse(enumType, (string)field.Value));
                     }
                 }
                 else

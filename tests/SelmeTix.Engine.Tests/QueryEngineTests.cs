@@ -102,7 +102,8 @@ public class QueryEngineTests : IDisposable
         Directory.CreateDirectory(FileQueryHelper.DataDirectory());
         // "Север" and "Юг" in code page 1251, written byte by byte.
         File.WriteAllBytes(Path.Combine(FileQueryHelper.DataDirectory(), "engine-test.csv"), Encoding.Latin1.GetBytes(
-            "Day;Qty;Price;Name\n05.03.2023;7;1.5;\u00D1\u00E5\u00E2\u00E5\u00F0\n06.03.2023;x;2.5;\u00DE\u00E3\n"));
+            "Day;Qty;Price;Name\n05.03.2023;7;1.5;\u00D1\u00E5\u00E2\u00E5\u00F0\n06.03.2023;x;2.5;\u00DE\u00E3\n07.03.2023;3\n"));
+        File.WriteAllText(Path.Combine(FileQueryHelper.DataDirectory(), "engine-empty.csv"), "");
         var dayAttr = Attr("Csv.Day", AiDbColumnType.Calendar, AiDbType.Date);
         dayAttr.TransformationRule = "dd.MM.yyyy";
         var q = Query("Csv", SourceDriver.CSV, q => q.FileName = "engine-test.csv",
@@ -110,14 +111,18 @@ public class QueryEngineTests : IDisposable
             dayAttr, Attr("Csv.Qty", AiDbColumnType.Data, AiDbType.Integer), Attr("Csv.Price", AiDbColumnType.Data, AiDbType.Double),
             Attr("Csv.Name", AiDbColumnType.Measure, AiDbType.String));
 
+        var empty = Query("CsvEmpty", SourceDriver.CSV, q => q.FileName = "engine-empty.csv", c => { c.Path = "$DataDirectory$"; c.Separator = ";"; });
+
         var rows = Engine().DataSet(q.Id).ToList();
 
-        Assert.Equal(2, rows.Count);
+        Assert.Equal(3, rows.Count);
+        Assert.Equal((3, DBNull.Value), (rows[2].AsInt("Csv.Qty"), rows[2]["Csv.Name"]));
+        Assert.Empty(Engine().DataSet(empty.Id));
         Assert.Equal(new DateTime(2023, 3, 5), Convert.ToDateTime(rows[0]["Csv.Day"]));
         Assert.Equal(7, rows[0].AsInt("Csv.Qty"));
         Assert.Equal(DBNull.Value, rows[1]["Csv.Qty"]);
         Assert.Equal(2.5, rows[1].AsDouble("Csv.Price"));
-        Assert.Equal(new[] { "Север", "Юг" }, rows.Select(r => r["Csv.Name"]));
+        Assert.Equal(new[] { "Север", "Юг" }, rows.Take(2).Select(r => r["Csv.Name"]));
         Assert.Equal(2023, rows[0]["Calendar.Year"]);
     }
 
@@ -133,6 +138,12 @@ public class QueryEngineTests : IDisposable
             ws.Cell(3, 1).Value = "South"; ws.Cell(3, 2).Value = 3;
             wb.SaveAs(Path.Combine(FileQueryHelper.DataDirectory(), "engine-test.xlsx"));
         }
+        using (var wb = new XLWorkbook())
+        {
+            wb.AddWorksheet("Empty");
+            wb.SaveAs(Path.Combine(FileQueryHelper.DataDirectory(), "engine-empty.xlsx"));
+        }
+        var empty = Query("XlEmpty", SourceDriver.Excel, q => q.FileName = "engine-empty.xlsx", c => c.Path = "$DataDirectory$");
         var q = Query("Xl", SourceDriver.Excel, q => q.FileName = "engine-test.xlsx", c => c.Path = "$DataDirectory$",
             Attr("Xl.Region", AiDbColumnType.Measure), Attr("Xl.Amount", AiDbColumnType.Data, AiDbType.Double));
 
@@ -140,6 +151,7 @@ public class QueryEngineTests : IDisposable
 
         Assert.Equal(new[] { "North", "South" }, ds.Select(r => r["Xl.Region"]));
         Assert.Equal(15, ds.Sum(r => r.AsDouble("Xl.Amount")));
+        Assert.Empty(Engine().DataSet(empty.Id));
     }
 
     [PostgresFact]

@@ -18,6 +18,9 @@ namespace SelmeTix.Tests
             public decimal Amount { get; set; }
             public bool Active { get; set; }
             public ContractKind Kind { get; set; }
+            public bool? Approved { get; set; }
+            public ContractKind? Backup { get; set; }
+            public ContractKind Stage { get; set; } = ContractKind.Second;
             public Guid? OwnerId { get; set; }
             public string Code { get; set; } = "keep";
             [Display(Name = "Количество")]
@@ -48,6 +51,9 @@ namespace SelmeTix.Tests
                 ["Contract.OwnerId"] = owner.ToString(),
                 ["Contract.Code"] = "changed",
                 ["Contract.Count"] = "7",
+                ["Contract.Approved"] = "on",
+                ["Contract.Backup"] = "Second",
+                ["Contract.Stage"] = "",
             });
             var contract = new Contract();
 
@@ -61,6 +67,9 @@ namespace SelmeTix.Tests
             Assert.Equal(owner, contract.OwnerId);
             Assert.Equal("keep", contract.Code);
             Assert.Equal(7, contract.Count);
+            Assert.Equal((true, ContractKind.Second, ContractKind.First), (contract.Approved, contract.Backup, contract.Stage));
+            ServiceKit.Helpers.PropertyHelper.SetPropertyValue(contract, new KeyValuePair<string, StringValues>("Backup", "First"));
+            Assert.Equal(ContractKind.First, contract.Backup);
         }
 
         [Fact]

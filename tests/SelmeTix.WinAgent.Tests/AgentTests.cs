@@ -35,6 +35,8 @@ namespace SelmeTix.WinAgent.Tests
         [Fact]
         public void ClientMenuStartsAndStopsClientSite()
         {
+            // Started from another folder, as a login autostart entry does.
+            Environment.CurrentDirectory = Path.GetTempPath();
             var agent = NewAgent();
             Invoke(agent, "timerCheckStatusShow");
             Assert.False(Item(agent, "menuClientStop").Enabled);

@@ -61,10 +61,10 @@ internal class AiDbLogger : ILogger
             log.WriteLine(logline);
             if (exception != null)
             {
+               log.WriteLine(exception.Message);
                if (exception.InnerException != null)
                   log.WriteLine(exception.InnerException.Message);
-               // Only the inner exception's message is written, while the stack trace is the outer
-               // one's.
+               // The stack trace is the outer exception's.
                log.WriteLine(exception.StackTrace);
             }
          }

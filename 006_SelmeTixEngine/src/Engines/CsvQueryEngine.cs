@@ -48,8 +48,8 @@ public class CsvQueryEngine : IProviderQueryEngine
 
         using (StreamReader sr = new StreamReader(path, encoding))
         {
-            // An empty file makes ReadLine return null, so this line throws.
-            var columns = sr.ReadLine()!.Split(query.Source.Connector.Separator);
+            // An empty file gives a table without columns or rows.
+            var columns = sr.ReadLine()?.Split(query.Source.Connector.Separator) ?? [];
             foreach (var c in columns) dataTable.Columns.Add(c); //column
 
             while (!sr.EndOfStream)
@@ -57,7 +57,8 @@ public class CsvQueryEngine : IProviderQueryEngine
                 var rows = sr.ReadLine()!.Split(query.Source.Connector.Separator);
                 var dr = dataTable.NewRow();
 
-                for (int i = 0; i < columns.Length; i++)
+                // A line with fewer fields than the header, such as a blank one, leaves the rest DBNull.
+                for (int i = 0; i < columns.Length && i < rows.Length; i++)
                 {
                     // Attributes are matched by "queryName.columnName", e.g. "Sales.Amount".
                     var type = _columnType(query, columns[i]);

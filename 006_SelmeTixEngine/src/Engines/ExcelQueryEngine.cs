@@ -30,7 +30,7 @@ public class ExcelQueryEngine : IProviderQueryEngine
 
             // Only used header cells become columns, so a blank header cell shifts the columns
             // that follow it.
-            ws.FirstRowUsed()!.CellsUsed().ToList().ForEach(x => dt.Columns.Add(x.Value.ToString()));
+            ws.FirstRowUsed()?.CellsUsed().ToList().ForEach(x => dt.Columns.Add(x.Value.ToString()));
 
 
             foreach (var row in ws.RowsUsed().Skip(1))
