@@ -75,7 +75,7 @@ public class DashboardTests
         file.Headers.ContentType = new MediaTypeHeaderValue("application/json");
         upload.Add(file, "UploadFile", "board.json");
         Assert.Equal(HttpStatusCode.Redirect, (await site.Post($"/Dashboards/Details?handler=UploadConfig&id={target}", upload)).StatusCode);
-        Assert.Equal(Widgets(copy.Id).Select(r => (r.Name, r.WidgetType, r.QueryId)), Widgets(target).Select(r => (r.Name, r.WidgetType, r.QueryId)));
+        Assert.Equal(Widgets(copy.Id).Select(r => (r.Name, r.WidgetType, r.QueryId, r.IsActive)), Widgets(target).Select(r => (r.Name, r.WidgetType, r.QueryId, r.IsActive)));
 
         await site.Get($"/Dashboards/Details?handler=DeleteWidgetConfirmed&id={kept}");
         Assert.Equal(new[] { "Grid two" }, Widgets(id).Select(r => r.Name));
@@ -108,6 +108,9 @@ public class DashboardTests
     public async Task Layout_SaveDashboardStoresPositionsAndRemovesTheOthers_CreateNewItemAddsOne()
     {
         var id = await CreateDashboard("Layout board");
+        // A post without the session's token, as from another site's page, is refused.
+        var foreign = await site.Admin.PostAsync("/Dashboards/Ajax?handler=CreateNewItem", new FormUrlEncodedContent(new Dictionary<string, string> { ["dashboard"] = id.ToString() }));
+        Assert.Equal(HttpStatusCode.BadRequest, foreign.StatusCode);
         var created = await site.Post("/Dashboards/Ajax?handler=CreateNewItem", ("dashboard", id.ToString()), ("widgetType", ((int)WidgetType.Value).ToString()));
         var a = JsonDocument.Parse(await created.Content.ReadAsStringAsync()).RootElement.GetProperty("id").GetGuid();
         await site.Post("/Dashboards/Ajax?handler=CreateNewItem", ("dashboard", id.ToString()), ("widgetType", ((int)WidgetType.Bar).ToString()));

@@ -88,6 +88,11 @@ public class ClientSiteTests : IClassFixture<SiteFixture>
         Assert.Equal(["East", "10", "North", "300", "South", "75"], Regex.Matches(grouped, "nowrap[^\"]*\">([^<]+)<").Take(6).Select(m => m.Groups[1].Value));
         Assert.Matches("page-table-tfoot\">(.|\\s)*>385</div>", grouped);
         Assert.Contains($"document.dashboardManager.sendEvent('{_site["grouped"]}', 'Sales.Region', 'North')", grouped);
+
+        // Average, minimum and distinct count of the grouped rows (Kay 37.5/3/1, Lee 150/1/2, O'Brien 10/5/1).
+        var shops = await _site.DataText("shops");
+        Assert.Matches("page-table-tfoot\">\\s*<div[^>]*></div>\\s*<div[^>]*>65.83</div>\\s*<div[^>]*>1</div>\\s*<div[^>]*>2</div>", shops);
+        Assert.Contains($"sendEvent('{_site["shops"]}', 'Shops.Shop', 'O\\u0027Brien')", shops);
     }
 
     [Fact]
@@ -114,6 +119,6 @@ public class ClientSiteTests : IClassFixture<SiteFixture>
         await _site.Client().GetAsync("/Ajax/Index?handler=ClearCash");
         Assert.Equal("<span>8</span>", await _site.DataText("cache"));
 
-        Assert.Equal("17", await _site.Client().GetStringAsync("/Ajax/Index?handler=HeatQueries"));
+        Assert.Equal("18", await _site.Client().GetStringAsync("/Ajax/Index?handler=HeatQueries"));
     }
 }

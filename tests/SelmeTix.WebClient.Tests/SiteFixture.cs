@@ -82,6 +82,9 @@ public class SiteFixture : WebApplicationFactory<Program>
             ["East", "C", "Web", "2024-03", "10", "5"]),
             ("Amount", AiDbType.Double), ("Qty", AiDbType.Integer));
         Query(db, source, "Cache", Rows(["Value"], ["7"]), ("Value", AiDbType.Double));
+        Query(db, source, "Shops", Rows(["Shop", "Kind", "Qty", "Amount"], ["O'Brien", "A", "5", "10"],
+            ["Lee", "A", "1", "100"], ["Lee", "B", "2", "200"], ["Kay", "A", "3", "50"], ["Kay", "A", "4", "25"]),
+            ("Qty", AiDbType.Integer), ("Amount", AiDbType.Double));
         Query(db, source, "Расписание", Rows(
             ["Предмет", "Дата", "Начало", "Окончание", "Дата_начала_курса", "Дата_окончания_курса"],
             ["Now", $"{today:yyyy-MM-dd}", "00:00:00", "23:59:59", $"{today.AddDays(-10):yyyy-MM-dd}", $"{today.AddDays(10):yyyy-MM-dd}"],
@@ -105,6 +108,8 @@ public class SiteFixture : WebApplicationFactory<Program>
             ("Sales.Region", null, AiDbColumnSort.Asc, null), ("Sales.Amount", null, AiDbColumnSort.Desc, null));
         Widget(db, open, "grouped", WidgetType.Grid, "{\"PublishEvents\":[\"Sales.Region\"]}", "cradle-main",
             ("Sales.Region", null, AiDbColumnSort.Asc, null), ("Sales.Amount", "SUM", 0, "{0:N0}"));
+        Widget(db, open, "shops", WidgetType.Grid, "{\"PublishEvents\":[\"Shops.Shop\"]}", "cradle-main", ("Shops.Shop", null, AiDbColumnSort.Asc, null),
+            ("Shops.Amount", "AVG", 0, "{0:N2}"), ("Shops.Qty", "MIN", 0, "{0:N0}"), ("Shops.Kind", "UNIQUES", 0, "{0}"));
         Widget(db, open, "schedule", WidgetType.Grid, "{\"WidgetSubType\":\"Schedule\"}", "cradle-main",
             ("Расписание.Предмет", null, 0, null), ("Расписание.Дата", null, AiDbColumnSort.Asc, null));
         Widget(db, open, "cache", WidgetType.Value, null, "cradle-main", ("Cache.Value", "SUM", 0, null));

@@ -259,9 +259,13 @@ public partial class DashboardWidget : DictionaryEntry, ICloneable
     // Clone
     public DashboardWidget(DashboardWidget item)
     {
+        DashboardId = item.DashboardId;
         Name = item.Name;
         WidgetType = item.WidgetType;
         IsVisible = item.IsVisible;
+        IsActive = item.IsActive;
+        OrderNum = item.OrderNum;
+        TemplateCradle = item.TemplateCradle;
 
         x = item.x;
         y = item.y;
@@ -270,12 +274,23 @@ public partial class DashboardWidget : DictionaryEntry, ICloneable
 
         Title = item.Title;
         TitleStyle = item.TitleStyle;
+        SubTitle = item.SubTitle;
+        SubTitleStyle = item.SubTitleStyle;
 
         QueryId = item.QueryId;
 
         Theme = item.Theme;
         Style = item.Style;
         Properties = item.Properties;
+        Features = item.Features;
+        Content = item.Content;
+        CssUrl = item.CssUrl;
+        CssText = item.CssText;
+        JsUrl = item.JsUrl;
+        JsText = item.JsText;
+
+        Items = item.Items?.Select(r => r.Clone<DashboardWidgetItem>()).ToList();
+        Filters = item.Filters?.Select(r => r.Clone<DashboardWidgetFilter>()).ToList();
     }
 
     public DashboardWidgetProperties GetProperties()

@@ -12,7 +12,6 @@ using System.Text.Json;
 namespace SelmeTix.WebAdmin.Pages.Dashboards
 {
     [Authorize]
-    [IgnoreAntiforgeryToken]
     public class AjaxModel : PageModel
     {
         private readonly AppDbContext _context;

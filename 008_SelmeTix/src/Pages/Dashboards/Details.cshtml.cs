@@ -95,10 +95,10 @@ namespace SelmeTix.WebAdmin.Pages.Dashboards
                 return NotFound();
 
             // The copy's Number is one above the highest non-deleted dashboard, so numbers 3 and 7
-            // give 8.
+            // give 8; with none left it is 1.
             var all = await _context.Dashboards.Where(r => !r.IsDeleted).ToListAsync();
             var newDash = dashboard.Clone() as Dashboard ?? new Dashboard();
-            newDash.Number = all.Max(r => r.Number) + 1;
+            newDash.Number = all.Select(r => r.Number).DefaultIfEmpty().Max() + 1;
             newDash.Title = dashboard.Title + " copy";
             newDash.Published = false;
             // Cloned collections are replaced so that only the non-deleted children below end up

@@ -523,7 +523,7 @@ namespace SelmeTix.WebClient.Pages.Ajax
 			var result = new Dictionary<string, double>();
 			var col1 = item.Columns.FirstOrDefault();
 			var col3 = item.Columns.LastOrDefault();
-			if (col1 == null || col3 == null)
+			if (col1 == null || col3 == null || item.Data == null)
 			{
 				return new JsonResult(json);
 			}

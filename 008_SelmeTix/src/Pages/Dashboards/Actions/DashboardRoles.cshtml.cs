@@ -62,7 +62,7 @@ namespace SelmeTix.WebAdmin.Pages.Dashboards.Actions
         {
             if (!ModelState.IsValid)
             {
-                return Page();
+                return await OnGetAsync(Dashboard?.Id);
             }
 
             var dashboard = await _context.Dashboards.FirstOrDefaultAsync(m => m.Id == Dashboard.Id);

@@ -13,7 +13,6 @@ using Microsoft.EntityFrameworkCore;
 namespace SelmeTix.WebAdmin.Pages.SourceModel.SourceQueries
 {
     [Authorize]
-    [IgnoreAntiforgeryToken]
     public class DetailsModel : CommonSourcePageModel
     {
         private readonly IQueryEngine _query;

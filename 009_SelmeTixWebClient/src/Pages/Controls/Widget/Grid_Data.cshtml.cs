@@ -269,7 +269,7 @@ WriteAttributeValue("", 2907, Model.Widget.Id, 2907, 16, false);
             {
                 foreach (string pEvent in f.PublishEvents)
                 {
-                    publishedEvents += $"document.dashboardManager.sendEvent('{Id}', '{pEvent}', '{row.SafeGetValue(pEvent)}'); ";
+                    publishedEvents += $"document.dashboardManager.sendEvent('{Id}', '{pEvent}', '{System.Web.HttpUtility.JavaScriptStringEncode(row.SafeGetValue(pEvent)?.ToString())}'); ";
                 }
             }
             
@@ -367,6 +367,9 @@ WriteAttributeValue(" ", 3792, Model.ColumnAlign(col), 3793, 26, false);
 #line hidden
 #nullable disable
             WriteLiteral("    <!-- GROUPPED TABLE -->\r\n");
+        // The summary's counters run over all the rows, per column.
+        var groupedCounter = new Dictionary<string, int>();
+        var topNcounter = new Dictionary<string, int>();
 #nullable restore
 #line 140 "D:\Workfolders\DashStudio\WebClient\Areas\Controls\Pages\Widget\Grid_Data.cshtml"
         foreach (var row in Model.Data.GroupBy(gc)
@@ -440,7 +443,7 @@ WriteAttributeValue("", 4286, Model.Widget.Id, 4286, 16, false);
             {
                 foreach (string pEvent in f.PublishEvents)
                 {
-                    publishedEvents += $"document.dashboardManager.sendEvent('{Id}', '{pEvent}', '{row.SafeGetValue(pEvent)}'); ";
+                    publishedEvents += $"document.dashboardManager.sendEvent('{Id}', '{pEvent}', '{System.Web.HttpUtility.JavaScriptStringEncode(row.SafeGetValue(pEvent)?.ToString())}'); ";
                 }
             }
             
@@ -475,8 +478,6 @@ WriteAttributeValue("", 4877, publishedEvents, 4877, 12, false);
             foreach (var col in sortedColumns)
             {
 				var isAggrColumn = groupedItems.Contains(col);
-				var groupedCounter = new Dictionary<string, int>();
-				var topNcounter = new Dictionary<string, int>();
                 if (groupedItems.Contains(col))
                 {
                 var value = row[col.SourceQueryItem.Name];
@@ -553,23 +554,22 @@ WriteAttributeValue(" ", 5448, Model.ColumnAlign(col), 5449, 26, false);
                         sumValues[col.Id]+= Convert.ToDouble(value);
                         break;
                     case AiDbColumnAggrFunction.Avg:
-                        if (!topNcounter.ContainsKey(key)) { topNcounter[key] = 0; }
-                        topNcounter[key]++;
-                        sumValues[col.Id] = ((sumValues[col.Id] * topNcounter[key]) + Convert.ToDouble(value)) / (topNcounter[key] + 1);
+                        if (!topNcounter.ContainsKey(col.Id.ToString())) { topNcounter[col.Id.ToString()] = 0; }
+                        topNcounter[col.Id.ToString()]++;
+                        sumValues[col.Id] = ((sumValues[col.Id] * (topNcounter[col.Id.ToString()] - 1)) + Convert.ToDouble(value)) / topNcounter[col.Id.ToString()];
                         break;
                     case AiDbColumnAggrFunction.Min:
-                        sumValues[col.Id] = Math.Min(sumValues[col.Id], Convert.ToDouble(value));
+                        sumValues[col.Id] = i == 1 ? Convert.ToDouble(value) : Math.Min(sumValues[col.Id], Convert.ToDouble(value));
                         break;
                     case AiDbColumnAggrFunction.Max:
-                        sumValues[col.Id] = Math.Max(sumValues[col.Id], Convert.ToDouble(value));
+                        sumValues[col.Id] = i == 1 ? Convert.ToDouble(value) : Math.Max(sumValues[col.Id], Convert.ToDouble(value));
                         break;
                     case AiDbColumnAggrFunction.Count:
                         sumValues[col.Id]+=1;
                         break;   
                     case AiDbColumnAggrFunction.Uniques:
-                        if (!groupedCounter.ContainsKey(key)) { groupedCounter[key] = 0; }
-                        groupedCounter[key]+=1;
-                        sumValues[col.Id] = groupedCounter[key];
+                        if (!groupedCounter.ContainsKey(col.Id + key)) { groupedCounter[col.Id + key] = 0; sumValues[col.Id] += 1; }
+                        groupedCounter[col.Id + key]+=1;
                         break;
                 }
                 

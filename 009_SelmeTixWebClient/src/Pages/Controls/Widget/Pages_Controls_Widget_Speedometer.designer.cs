@@ -290,10 +290,10 @@ WriteAttributeValue("", 249, id, 249, 5, false);
 #nullable disable
             WriteLiteral(@"', 'hide');
 
-                    if (!data.max || data.max == 0)
+                    if (data && (!data.max || data.max == 0))
                         data.max = data.value;
                     let value = 0;
-                    if (data.max - data.min > 0)
+                    if (data && data.max - data.min > 0)
                         value = (data.value - data.min) / (data.max - data.min);
 
                     if (data) {

@@ -142,7 +142,7 @@ using SelmeTix.Database.Model
                 Total = Model.Data.Count(r => r[clmn.Name] != null && r[clmn.Name] != DBNull.Value);
                 break;
             case AiDbColumnAggrFunction.Uniques:
-                Total = Model.Data.Select(r => r[clmn.Name]).Distinct().Count();
+                Total = Model.Data.Where(r => r[clmn.Name] != null && r[clmn.Name] != DBNull.Value).Select(r => r[clmn.Name]).Distinct().Count();
                 break;
             case AiDbColumnAggrFunction.Sum:
             default:

@@ -251,7 +251,7 @@ Write(id);
 #line default
 #line hidden
 #nullable disable
-            WriteLiteral("\'].updateSeries([{data: response.series}]);\r\n            }\r\n            else\r\n" +
+            WriteLiteral("\'].updateSeries([{data: response.data || response}]);\r\n            }\r\n            else\r\n" +
             "            {\r\n                console.log(4);\r\n                document.dashboardM" +
             "anager.chart[\'");
 #nullable restore
