@@ -140,8 +140,9 @@ namespace Ralvelor.ServiceKit.FileLogger
                     file.WriteLine(str);
                     if (exception != null)
                     {
-                        // Only the inner exception's message is written, followed by the outer
+                        // The exception's message, the inner exception's message, then the outer
                         // exception's stack trace.
+                        file.WriteLine(exception.Message);
                         if (exception.InnerException != null)
                             file.WriteLine(exception.InnerException.Message);
                         file.WriteLine(exception.StackTrace);

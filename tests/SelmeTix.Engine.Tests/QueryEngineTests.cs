@@ -143,7 +143,17 @@ public class QueryEngineTests : IDisposable
             wb.AddWorksheet("Empty");
             wb.SaveAs(Path.Combine(FileQueryHelper.DataDirectory(), "engine-empty.xlsx"));
         }
+        using (var wb = new XLWorkbook())
+        {
+            // The table starts in column B and has a blank header between its columns.
+            var ws = wb.AddWorksheet("Offset");
+            ws.Cell(1, 2).Value = "Region"; ws.Cell(1, 4).Value = "Amount";
+            ws.Cell(2, 2).Value = "North"; ws.Cell(2, 3).Value = "note"; ws.Cell(2, 4).Value = 12;
+            wb.SaveAs(Path.Combine(FileQueryHelper.DataDirectory(), "engine-offset.xlsx"));
+        }
         var empty = Query("XlEmpty", SourceDriver.Excel, q => q.FileName = "engine-empty.xlsx", c => c.Path = "$DataDirectory$");
+        var offset = Query("XlOffset", SourceDriver.Excel, q => q.FileName = "engine-offset.xlsx", c => c.Path = "$DataDirectory$",
+            Attr("XlOffset.Region", AiDbColumnType.Measure), Attr("XlOffset.Amount", AiDbColumnType.Data, AiDbType.Double));
         var q = Query("Xl", SourceDriver.Excel, q => q.FileName = "engine-test.xlsx", c => c.Path = "$DataDirectory$",
             Attr("Xl.Region", AiDbColumnType.Measure), Attr("Xl.Amount", AiDbColumnType.Data, AiDbType.Double));
 
@@ -152,6 +162,8 @@ public class QueryEngineTests : IDisposable
         Assert.Equal(new[] { "North", "South" }, ds.Select(r => r["Xl.Region"]));
         Assert.Equal(15, ds.Sum(r => r.AsDouble("Xl.Amount")));
         Assert.Empty(Engine().DataSet(empty.Id));
+        var row = Assert.Single(Engine().DataSet(offset.Id));
+        Assert.Equal(("North", 12.0), (row["XlOffset.Region"], row.AsDouble("XlOffset.Amount")));
     }
 
     [PostgresFact]
@@ -261,6 +273,13 @@ public class QueryEngineTests : IDisposable
         Assert.Equal(new[] { 1000.0, 1400, 0, 0 }, rows.Select(r => r.AsDouble("Sales.Double")));
         Assert.Equal(new[] { 600.0, 840, 0, 0 }, rows.Select(r => Math.Round(r.AsDouble("Sales.Tax"), 6)));
         Assert.Equal(new[] { 600.0, 840, 0, 0 }, rows.Select(r => Math.Round(r.AsDouble("Sales.TaxText"), 6)));
+
+        // A row without a date leaves its year empty instead of failing the load.
+        var undated = Query("Undated", SourceDriver.Memory, q => q.Data = Json(new[] { "Date", "Amount" }, new[] { "", "5" }, new[] { "2023-03-01", "7" }), null,
+            Attr("Undated.Date", AiDbColumnType.Calendar, AiDbType.Date), Attr("Undated.Amount", AiDbColumnType.Data, AiDbType.Double));
+        undated.Attrs.Add(Formula("Undated.Year", AiDbFormula.Date_Year, undated.Attrs[0]));
+        _context.SaveChanges();
+        Assert.Equal(new object[] { DBNull.Value, 2023 }, Engine().DataSet(undated.Id).Select(r => r["Undated.Year"]));
     }
 
     [Theory]

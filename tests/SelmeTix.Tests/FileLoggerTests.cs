@@ -59,6 +59,7 @@ namespace SelmeTix.Tests
             factory.CreateLogger("FileLogger").Log(level, withException ? new InvalidOperationException("disk full") : null, "save failed");
 
             Assert.Equal(sent, sender.Sent.Count);
+            Assert.Equal(withException, File.ReadAllText(dir + "/log.txt").Contains("disk full"));
             if (sent > 0)
             {
                 Assert.Equal(developerEmail, sender.Sent[0].Email);

@@ -58,14 +58,14 @@ public static class AiDbDataSetHelper
          case AiDbFormula.Date_Year:
             if (ff is not null)
                AiDbCalculator.Evaluate(dataset,
-                  (r) => r[formula.CalculatedColumn.Name] = Convert.ToDateTime(r[calendarName]).Year);
+                  (r) => r[formula.CalculatedColumn.Name] = Convert.ToDateTime(r[calendarName]).Year, true);
             break;
 
          // месяц из даты
          case AiDbFormula.Date_Month:
             if (ff is not null)
                AiDbCalculator.Evaluate(dataset,
-                  (r) => r[formula.CalculatedColumn.Name] = Convert.ToDateTime(r[calendarName]).Month);
+                  (r) => r[formula.CalculatedColumn.Name] = Convert.ToDateTime(r[calendarName]).Month, true);
             break;
       }
    }
@@ -123,7 +123,7 @@ public static class AiDbDataSetHelper
          // e.g. a 2022-03-01 row with 500 becomes a 2023-03-01 row whose prior-year column holds
          // 500.
          AiDbCalculator.Evaluate(calendarClone,
-            (r) => r[calendarName] = Convert.ToDateTime(r[calendarName]).AddYears(1));
+            (r) => r[calendarName] = Convert.ToDateTime(r[calendarName]).AddYears(1), true);
 
          dataset.Database.logger.LogTrace($"{__tim} Evaluate calendar - {timer.ElapsedMilliseconds}ms");
 

@@ -28,9 +28,9 @@ public class ExcelQueryEngine : IProviderQueryEngine
 
             var dt = new DataTable(ws.Name);
 
-            // Only used header cells become columns, so a blank header cell shifts the columns
-            // that follow it.
-            ws.FirstRowUsed()?.CellsUsed().ToList().ForEach(x => dt.Columns.Add(x.Value.ToString()));
+            // Only used header cells become columns; each reads the cells below its own header cell.
+            var header = ws.FirstRowUsed()?.CellsUsed().ToList();
+            header?.ForEach(x => dt.Columns.Add(x.Value.ToString()));
 
 
             foreach (var row in ws.RowsUsed().Skip(1))
@@ -38,8 +38,7 @@ public class ExcelQueryEngine : IProviderQueryEngine
                 var r = dt.NewRow();
                 for (var i = 0; i < dt.Columns.Count; i++)
                 {
-                    // ClosedXML cells are 1-based, so column i reads cell i + 1.
-                    r[i] = row.Cell(i + 1).Value.ToString();
+                    r[i] = row.Cell(header![i].Address.ColumnNumber).Value.ToString();
                 }
 
                 dt.Rows.Add(r);
