@@ -75,7 +75,8 @@ public class DashboardTests
         file.Headers.ContentType = new MediaTypeHeaderValue("application/json");
         upload.Add(file, "UploadFile", "board.json");
         Assert.Equal(HttpStatusCode.Redirect, (await site.Post($"/Dashboards/Details?handler=UploadConfig&id={target}", upload)).StatusCode);
-        Assert.Equal(Widgets(copy.Id).Select(r => (r.Name, r.WidgetType, r.QueryId, r.IsActive)), Widgets(target).Select(r => (r.Name, r.WidgetType, r.QueryId, r.IsActive)));
+        Assert.Equal(Widgets(copy.Id).Select(r => (r.Name, r.WidgetType, r.QueryId, r.IsActive, r.Items.Count, r.Filters.Count)),
+            Widgets(target).Select(r => (r.Name, r.WidgetType, r.QueryId, r.IsActive, r.Items.Count, r.Filters.Count)));
 
         await site.Get($"/Dashboards/Details?handler=DeleteWidgetConfirmed&id={kept}");
         Assert.Equal(new[] { "Grid two" }, Widgets(id).Select(r => r.Name));

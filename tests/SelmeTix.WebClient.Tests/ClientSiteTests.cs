@@ -53,6 +53,7 @@ public class ClientSiteTests : IClassFixture<SiteFixture>
     [InlineData("sum", "<span>385 руб</span>")]
     [InlineData("count", "<span>5 шт</span>")]
     [InlineData("uniques", "<span>3 шт</span>")]
+    [InlineData("avg", "<span>77 руб</span>")]
     public async Task Value_AggregateInDataFormat(string widget, string expected)
     {
         Assert.Equal(expected, await _site.DataText(widget));
@@ -119,6 +120,6 @@ public class ClientSiteTests : IClassFixture<SiteFixture>
         await _site.Client().GetAsync("/Ajax/Index?handler=ClearCash");
         Assert.Equal("<span>8</span>", await _site.DataText("cache"));
 
-        Assert.Equal("18", await _site.Client().GetStringAsync("/Ajax/Index?handler=HeatQueries"));
+        Assert.Equal("19", await _site.Client().GetStringAsync("/Ajax/Index?handler=HeatQueries"));
     }
 }

@@ -102,6 +102,7 @@ public class SiteFixture : WebApplicationFactory<Program>
         Widget(db, roles, "roles-text", WidgetType.Text, null, null);
         Widget(db, open, "sum", WidgetType.Value, null, "cradle-main", ("Sales.Amount", "SUM", 0, "{0:N0} руб"));
         Widget(db, open, "count", WidgetType.Value, null, "cradle-main", ("Sales.Region", "COUNT", 0, "{0} шт"));
+        Widget(db, open, "avg", WidgetType.Value, null, "cradle-main", ("Sales.Amount", "AVG", 0, "{0:N0} руб"));
         Widget(db, open, "uniques", WidgetType.Value, null, "cradle-main", ("Sales.Region", "UNIQUES", 0, "{0} шт"));
         Widget(db, open, "speed", WidgetType.Value, "{\"WidgetSubType\":\"Speedometer\"}", "cradle-main", ("Sales.Qty", "SUM", 0, null));
         Widget(db, open, "grid", WidgetType.Grid, "{\"TopN\":4,\"MoreAfter\":2}", "cradle-main",

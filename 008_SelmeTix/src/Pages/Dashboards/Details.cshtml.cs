@@ -126,12 +126,13 @@ namespace SelmeTix.WebAdmin.Pages.Dashboards
         }
 
         /// <summary>
-        /// Only Widgets are included, so items and filters of each widget are not exported.
+        /// The widgets are exported with their items and filters.
         /// </summary>
         public async Task<IActionResult> OnGetExportConfigAsync(Guid id)
         {
             var dashboard = await _context.Dashboards
-                .Include(r => r.Widgets)
+                .Include(r => r.Widgets).ThenInclude(r => r.Items)
+                .Include(r => r.Widgets).ThenInclude(r => r.Filters)
                 .FirstOrDefaultAsync(m => m.Id == id);
             if (dashboard == null)
                 return NotFound();

@@ -144,6 +144,11 @@ using SelmeTix.Database.Model
             case AiDbColumnAggrFunction.Uniques:
                 Total = Model.Data.Where(r => r[clmn.Name] != null && r[clmn.Name] != DBNull.Value).Select(r => r[clmn.Name]).Distinct().Count();
                 break;
+            case AiDbColumnAggrFunction.Avg:
+            case AiDbColumnAggrFunction.Min:
+            case AiDbColumnAggrFunction.Max:
+                Total = Model.AggregateColumn(Model.Widget.Items.FirstOrDefault());
+                break;
             case AiDbColumnAggrFunction.Sum:
             default:
                 Total = AiDbDataSetHelper.Sum(Model.Data, r => r.AsDouble(clmn.Name));
