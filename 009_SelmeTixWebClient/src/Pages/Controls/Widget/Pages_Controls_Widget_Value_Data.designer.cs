@@ -142,12 +142,10 @@ using SelmeTix.Database.Model
                 Total = Model.Data.Count(r => r[clmn.Name] != null && r[clmn.Name] != DBNull.Value);
                 break;
             case AiDbColumnAggrFunction.Uniques:
-                Total = Model.Data.Where(r => r[clmn.Name] != null && r[clmn.Name] != DBNull.Value).Select(r => r[clmn.Name]).Distinct().Count();
-                break;
             case AiDbColumnAggrFunction.Avg:
             case AiDbColumnAggrFunction.Min:
             case AiDbColumnAggrFunction.Max:
-                Total = Model.AggregateColumn(Model.Widget.Items.FirstOrDefault());
+                Total = Model.AggregateColumn(Model.Items.First());
                 break;
             case AiDbColumnAggrFunction.Sum:
             default:
