@@ -6,5 +6,5 @@ set -e
 cd "$(dirname "$0")"
 dotnet publish 010_SelmeTixWinAgent/src/SelmeTix.WinAgent.csproj -c Release -o dist/agent
 dotnet publish src/SelmeTix.WebAdmin/SelmeTix.WebAdmin.csproj -c Release -o dist/admin
-dotnet publish 009_SelmeTixWebClient/src/SelmeTix.WebClient.csproj -c Release -o dist/client
+dotnet publish src/SelmeTix.WebClient/SelmeTix.WebClient.csproj -c Release -o dist/client
 mkdir -p dist/db
