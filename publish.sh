@@ -4,7 +4,7 @@
 # Each site's publish also leaves its apphost as <name>.exe, the name the agent starts and finds.
 set -e
 cd "$(dirname "$0")"
-dotnet publish 010_SelmeTixWinAgent/src/SelmeTix.WinAgent.csproj -c Release -o dist/agent
+dotnet publish src/SelmeTix.WinAgent/SelmeTix.WinAgent.csproj -c Release -o dist/agent
 dotnet publish src/SelmeTix.WebAdmin/SelmeTix.WebAdmin.csproj -c Release -o dist/admin
 dotnet publish src/SelmeTix.WebClient/SelmeTix.WebClient.csproj -c Release -o dist/client
 mkdir -p dist/db
