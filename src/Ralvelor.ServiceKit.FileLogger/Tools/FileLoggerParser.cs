@@ -17,11 +17,11 @@ namespace Ralvelor.ServiceKit.FileLogger.Tools
             // two tags.
             var result = Regex.Replace(str, @"\{(.*?)\}", m => {
                 string code = m.Groups[1].Value;
-                return EvaluateMyCode(code);
+                return EvaluateTag(code);
             });
             return result;
         }
-        private static string EvaluateMyCode(string code)
+        private static string EvaluateTag(string code)
         {
             FileLoggerTag tag = new FileLoggerTag(code);
             switch(tag.name)
@@ -55,14 +55,14 @@ namespace Ralvelor.ServiceKit.FileLogger.Tools
         {
             // Of "date:format=yyyy-MM-dd", the name is "date", the key "format" and the value
             // "yyyy-MM-dd"; the name and key are lower-cased, but the value keeps its case.
-            var mas = code.Split(':');
-            name = mas[0].ToLower();
+            var parts = code.Split(':');
+            name = parts[0].ToLower();
             // Any text after a second colon is ignored.
-            if(mas.Count()>1)
+            if(parts.Count()>1)
             {
-                attrKey = mas[1].Split('=')[0].ToLower();
-                if(mas[1].Split('=').Count() > 1)
-                    attrValue = mas[1].Split('=')[1];
+                attrKey = parts[1].Split('=')[0].ToLower();
+                if(parts[1].Split('=').Count() > 1)
+                    attrValue = parts[1].Split('=')[1];
             }
         }
     }
