@@ -136,8 +136,7 @@ namespace Ralvelor.ServiceKit.FileLogger
                 var file = File.AppendText(GetLogFileName(logLevel, true));
                 try
                 {
-                    var str = string.Format("{0:G} {1} {2}", DateTime.Now, logLevel.ToString(), message);
-                    file.WriteLine(str);
+                    file.WriteLine(string.Format("{0:G} {1} {2}", DateTime.Now, logLevel.ToString(), message));
                     if (exception != null)
                     {
                         // The exception's message, the inner exception's message, then the outer

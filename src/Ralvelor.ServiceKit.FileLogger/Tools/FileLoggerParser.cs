@@ -15,11 +15,10 @@ namespace Ralvelor.ServiceKit.FileLogger.Tools
         {
             // The lazy match takes the text between each brace pair, so "{a}x{b}" is treated as
             // two tags.
-            var result = Regex.Replace(str, @"\{(.*?)\}", m => {
+            return Regex.Replace(str, @"\{(.*?)\}", m => {
                 string code = m.Groups[1].Value;
                 return EvaluateTag(code);
             });
-            return result;
         }
         private static string EvaluateTag(string code)
         {
