@@ -24,7 +24,7 @@ namespace Ralvelor.ServiceKit.TelegramBotService
             _logger.LogInformation($"Отправка сообщения в telegram: {text}");
             // A new client is built on each call, so a changed Token takes effect on the next
             // send.
-            var _client = new TelegramBotClient(new TelegramBotClientOptions(_telegramBotConfiguration.Token, _telegramBotConfiguration.BaseUrl));
+            var client = new TelegramBotClient(new TelegramBotClientOptions(_telegramBotConfiguration.Token, _telegramBotConfiguration.BaseUrl));
 
             foreach (var chatid in _telegramBotConfiguration.Charts)
             {
@@ -32,7 +32,7 @@ namespace Ralvelor.ServiceKit.TelegramBotService
                 // chats still receive the message.
                 try
                 {
-                    await _client.SendMessage(chatid, text);
+                    await client.SendMessage(chatid, text);
                     _logger.LogInformation($"Отправка сообщения в telegram-чат {chatid} успешно выполнена");
                 }
                 catch (Exception ex)
