@@ -44,10 +44,9 @@ namespace Ralvelor.ServiceKit.TelegramBotService
 
         public void SendText(string text)
         {
-            var task = this.SendTextAsync(text);
             // Blocks the calling thread until every chat has been tried; errors arrive wrapped in
             // AggregateException.
-            task.Wait();
+            this.SendTextAsync(text).Wait();
         }
 
         public async Task SendTextSafeAsync(string text)
