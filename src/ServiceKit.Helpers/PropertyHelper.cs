@@ -58,14 +58,14 @@ namespace ServiceKit.Helpers
                     else
                     {
                         DateTime dtResult;
-                        if (DateTime.TryParse((string)field.Value, CultureInfo.CreateSpecificCulture("ru-RU"), DateTimeStyles.None, out dtResult))
+                        if (DateTime.TryParse(field.Value, CultureInfo.CreateSpecificCulture("ru-RU"), DateTimeStyles.None, out dtResult))
                         { // В качестве дефолтного разделителя - точка
                             pi.SetValue(obj, dtResult);
                             return;
                         }
                         else
                         { // по каким-то причинам дата не распарсилась - пробрасываем exception
-                            pi.SetValue(obj, Convert.ToDateTime((string)field.Value));
+                            pi.SetValue(obj, Convert.ToDateTime(field.Value));
                         }
                     }
                 }
@@ -86,7 +86,7 @@ namespace ServiceKit.Helpers
                     else
                     {
                         Int32 iResult;
-                        if (Int32.TryParse((string)field.Value, out iResult))
+                        if (Int32.TryParse(field.Value, out iResult))
                         {
                             pi.SetValue(obj, iResult);
                         }
@@ -99,7 +99,7 @@ namespace ServiceKit.Helpers
                 else if (pi.PropertyType == typeof(Int64) || pi.PropertyType == typeof(Int64?))
                 {
                     Int64 iResult;
-                    if (Int64.TryParse((string)field.Value, out iResult))
+                    if (Int64.TryParse(field.Value, out iResult))
                     {
                         pi.SetValue(obj, iResult);
                     }
@@ -121,7 +121,7 @@ namespace ServiceKit.Helpers
                     }
                     else if (enumType.IsEnum)
                     {
-                        pi.SetValue(obj, Enum.Parse(enumType, (string)field.Value));
+                        pi.SetValue(obj, Enum.Parse(enumType, field.Value));
                     }
                 }
                 else
