@@ -55,8 +55,7 @@ namespace ServiceKit.Helpers
         /// <returns></returns>
         public static DateTime EndOfMonth(this DateTime dt)
         {
-            var firstDayNextMonthNull = dt.StartOfMonth().AddMonths(1);
-            return firstDayNextMonthNull.AddMilliseconds(-1);
+            return dt.StartOfMonth().AddMonths(1).AddMilliseconds(-1);
         }
 
         /// <summary>

@@ -43,8 +43,7 @@ namespace ServiceKit.Helpers
         // Display (DisplayName) for enums
         public static string DisplayName(this Enum enumValue)
         {
-            var attr = enumValue.GetAttribute<DisplayAttribute>();
-            return attr?.Name;
+            return enumValue.GetAttribute<DisplayAttribute>()?.Name;
         }
     }
 }
