@@ -21,7 +21,7 @@ namespace Ralvelor.ServiceKit.Helpers
 
             foreach (KeyValuePair<string, Microsoft.Extensions.Primitives.StringValues> field in request.Form)
             {
-                if (excludedFields.ToArray().Contains(field.Key))
+                if (excludedFields.Contains(field.Key))
                     continue;
 
                 SetPropertyFromRequest(entity, field, prefix);
