@@ -47,8 +47,8 @@ public static class AiDbDataSetHelper
 
    public static void CalculateRowFormula(this IAiDbDataSet dataset, AiDbFormulaContainer formula)
    {
-      var ff = dataset.Scheme.FirstOrDefault(r => r.ColumnType == AiDbColumnType.Calendar);
-      string? calendarName = ff?.Name;
+      var calendarField = dataset.Scheme.FirstOrDefault(r => r.ColumnType == AiDbColumnType.Calendar);
+      string? calendarName = calendarField?.Name;
 
       AddFormulaColumn(dataset, formula);
 
@@ -56,14 +56,14 @@ public static class AiDbDataSetHelper
       {
          // год из даты
          case AiDbFormula.Date_Year:
-            if (ff is not null)
+            if (calendarField is not null)
                AiDbCalculator.Evaluate(dataset,
                   (r) => r[formula.CalculatedColumn.Name] = Convert.ToDateTime(r[calendarName]).Year, true);
             break;
 
          // месяц из даты
          case AiDbFormula.Date_Month:
-            if (ff is not null)
+            if (calendarField is not null)
                AiDbCalculator.Evaluate(dataset,
                   (r) => r[formula.CalculatedColumn.Name] = Convert.ToDateTime(r[calendarName]).Month, true);
             break;
@@ -78,8 +78,8 @@ public static class AiDbDataSetHelper
    {
       var timer = new Stopwatch();
       timer.Start();
-      string __tim = $"{Guid.NewGuid()} CalculateDatasetFormulas {dataset.Name}";
-      dataset.Database.logger.LogTrace($"{__tim} start - {timer.ElapsedMilliseconds}ms");
+      string traceName = $"{Guid.NewGuid()} CalculateDatasetFormulas {dataset.Name}";
+      dataset.Database.logger.LogTrace($"{traceName} start - {timer.ElapsedMilliseconds}ms");
 
 
       AiDbColumn? calendarField = dataset.Scheme.FirstOrDefault(r => r.ColumnType == AiDbColumnType.Calendar);
@@ -97,14 +97,14 @@ public static class AiDbDataSetHelper
             AddFormulaColumn(dataset, f);
          }
 
-         dataset.Database.logger.LogTrace($"{__tim} AddFormulaColumn - {timer.ElapsedMilliseconds}ms");
+         dataset.Database.logger.LogTrace($"{traceName} AddFormulaColumn - {timer.ElapsedMilliseconds}ms");
 
 
          // The clone is taken after the formula columns were added, so its rows carry them and can
          // later be imported into the original table.
          var calendarClone = new AiDbDataSet(dataset);
 
-         dataset.Database.logger.LogTrace($"{__tim} AddFormulaColumn - AiDbDataSet - {timer.ElapsedMilliseconds}ms");
+         dataset.Database.logger.LogTrace($"{traceName} AddFormulaColumn - AiDbDataSet - {timer.ElapsedMilliseconds}ms");
 
          // Original rows get 0 in the prior-year column, while the cloned rows hold the source
          // value, so every value shows up once as current data and once as prior-year data.
@@ -117,7 +117,7 @@ public static class AiDbDataSetHelper
                (r) => r[f.CalculatedColumn.Name] = r.AsDouble(f.FormulaAttr));
          }
 
-         dataset.Database.logger.LogTrace($"{__tim} Evaluate calculated - {timer.ElapsedMilliseconds}ms");
+         dataset.Database.logger.LogTrace($"{traceName} Evaluate calculated - {timer.ElapsedMilliseconds}ms");
 
          // Shifting the clone's dates forward one year puts last year's value on this year's date,
          // e.g. a 2022-03-01 row with 500 becomes a 2023-03-01 row whose prior-year column holds
@@ -125,7 +125,7 @@ public static class AiDbDataSetHelper
          AiDbCalculator.Evaluate(calendarClone,
             (r) => r[calendarName] = Convert.ToDateTime(r[calendarName]).AddYears(1), true);
 
-         dataset.Database.logger.LogTrace($"{__tim} Evaluate calendar - {timer.ElapsedMilliseconds}ms");
+         dataset.Database.logger.LogTrace($"{traceName} Evaluate calendar - {timer.ElapsedMilliseconds}ms");
 
 
          // Ordinary data columns in the clone are zeroed so that the imported rows add nothing to
@@ -137,17 +137,17 @@ public static class AiDbDataSetHelper
             AiDbCalculator.Evaluate(calendarClone,
                r => r[column.Name] = 0);
          }
-         dataset.Database.logger.LogTrace($"{__tim} Evaluate ordinary - {timer.ElapsedMilliseconds}ms");
+         dataset.Database.logger.LogTrace($"{traceName} Evaluate ordinary - {timer.ElapsedMilliseconds}ms");
 
          // ImportRow copies by column name, so the clone's layout must match the target table.
          foreach (DataRow r in calendarClone.DataTable.Rows)
          {
             dataset.DataTable.ImportRow(r);
          }
-         dataset.Database.logger.LogTrace($"{__tim} ImportRow - {timer.ElapsedMilliseconds}ms");
+         dataset.Database.logger.LogTrace($"{traceName} ImportRow - {timer.ElapsedMilliseconds}ms");
       }
 
-      dataset.Database.logger.LogTrace($"{__tim} finish - {timer.ElapsedMilliseconds}ms");
+      dataset.Database.logger.LogTrace($"{traceName} finish - {timer.ElapsedMilliseconds}ms");
    }
 
 
@@ -253,7 +253,7 @@ public static class AiDbDataSetHelper
 
    internal static void CalculateSumValue(this IAiDbDataSet dataset, IEnumerable<DataRow> item, DataRow row, AiDbColumn column)
    {
-      _AgregateColumnToColumn(dataset, item, row, column);
+      _AggregateColumnToColumn(dataset, item, row, column);
    }
 
 
@@ -262,7 +262,7 @@ public static class AiDbDataSetHelper
    /// cells are skipped, so an empty group gives 0. Types other than Integer and Double leave the
    /// target unchanged.
    /// </summary>
-   private static void _AgregateColumnToColumn(this IAiDbDataSet dataset, IEnumerable<DataRow> item, DataRow row, AiDbColumn column, string? srcColumnName = null)
+   private static void _AggregateColumnToColumn(this IAiDbDataSet dataset, IEnumerable<DataRow> item, DataRow row, AiDbColumn column, string? srcColumnName = null)
    {
       if (srcColumnName == null)
          srcColumnName = column.Name;
@@ -364,7 +364,7 @@ public static class AiDbDataSetHelper
                   // are matched by their string form, so rows at the same time count together.
                   var sdtOpening = item.OrderBy(r => r[calendarName])
                                        .FirstOrDefault()?[calendarName].ToString();
-                  _AgregateColumnToColumn(dataset,
+                  _AggregateColumnToColumn(dataset,
                      item.Where(r => r[calendarName].ToString() == sdtOpening),
                      row, column, column.FormulaContainer.FormulaAttr);
                }
@@ -376,7 +376,7 @@ public static class AiDbDataSetHelper
                   // Closing balance works the same way, using the latest calendar value.
                   var sdtClosing = item.OrderByDescending(r => r[calendarName])
                                        .FirstOrDefault()?[calendarName].ToString();
-                  _AgregateColumnToColumn(dataset,
+                  _AggregateColumnToColumn(dataset,
                      item.Where(r => r[calendarName].ToString() == sdtClosing),
                      row, column, column.FormulaContainer.FormulaAttr);
                }
@@ -387,12 +387,12 @@ public static class AiDbDataSetHelper
       if (AiDbFormulaHelper.Grouping(column.FormulaContainer.FormulaType))
       {
          // Plain grouping formulas and Custom formulas sum the column into itself.
-         _AgregateColumnToColumn(dataset, item, row, column);
+         _AggregateColumnToColumn(dataset, item, row, column);
       }
       else
       if (column.FormulaContainer.FormulaType == AiDbFormula.Custom)
       {
-         _AgregateColumnToColumn(dataset, item, row, column);
+         _AggregateColumnToColumn(dataset, item, row, column);
       }
    }
 
