@@ -26,7 +26,7 @@ namespace SelmeTix.Engine
         private readonly AppDbContext _context;
         private readonly List<SourceQuery> queries;
         private readonly IAiDb _database;
-        private readonly IQueryEngineCache _cashe;
+        private readonly IQueryEngineCache _cache;
         private readonly IFormulaService _formulaService;
 
         private readonly LicenseManager _licenseManager;
@@ -44,7 +44,7 @@ namespace SelmeTix.Engine
                  .Where(r => !r.IsDeleted)
                  .ToList(); ;
             _database = AiDb;
-            _cashe = queryEngineCache;
+            _cache = queryEngineCache;
             _formulaService = formulaService;
             _licenseManager = licenseManager;
         }
@@ -53,8 +53,8 @@ namespace SelmeTix.Engine
         {
             Stopwatch stopwatch = new Stopwatch();
             stopwatch.Start();
-            Guid stopWacthGuid = Guid.NewGuid();
-            _database.logger.LogTrace($"{stopWacthGuid} DataSet:: {id} : Start - {stopwatch.ElapsedMilliseconds}ms");
+            Guid stopwatchGuid = Guid.NewGuid();
+            _database.logger.LogTrace($"{stopwatchGuid} DataSet:: {id} : Start - {stopwatch.ElapsedMilliseconds}ms");
 
             // if options not deifned we have to define it, without it we have all data
             options ??= new AiDbTableOptions();
@@ -64,17 +64,17 @@ namespace SelmeTix.Engine
             if (query is null)
             {
                 //logger
-                _database.logger.LogTrace($"{stopWacthGuid} DataSet:: {id} : Empty - {stopwatch.ElapsedMilliseconds}ms");
+                _database.logger.LogTrace($"{stopwatchGuid} DataSet:: {id} : Empty - {stopwatch.ElapsedMilliseconds}ms");
                 return new AiDbDataSet(_database);
             }
             var queryName = query.Name;
-            _database.logger.LogTrace($"{stopWacthGuid} DataSet:: {id} ({queryName}): Start2 - {stopwatch.ElapsedMilliseconds}ms");
+            _database.logger.LogTrace($"{stopwatchGuid} DataSet:: {id} ({queryName}): Start2 - {stopwatch.ElapsedMilliseconds}ms");
             // A cached table is reused only when the caller allows it and it is younger than the
             // query's lifetime; otherwise it is rebuilt under the lock below.
             if (options.FromCache && _database.HasTable(queryName, TableLifeTime(query), options))
             {
                 //logger
-                _database.logger.LogTrace($"{stopWacthGuid} DataSet:: {id} ({queryName}): In cache after semaphore - {stopwatch.ElapsedMilliseconds}ms");
+                _database.logger.LogTrace($"{stopwatchGuid} DataSet:: {id} ({queryName}): In cache after semaphore - {stopwatch.ElapsedMilliseconds}ms");
                 return new AiDbDataSet(_database.Tables[queryName]);
             }
             // Loading, scheme building and SetTable run under one lock on the shared database, so
@@ -88,7 +88,7 @@ namespace SelmeTix.Engine
                 {
                     // table not exixts
                     //logger
-                    _database.logger.LogTrace($"{stopWacthGuid} DataSet:: {id} ({queryName}): Table empty - {stopwatch.ElapsedMilliseconds}ms");
+                    _database.logger.LogTrace($"{stopwatchGuid} DataSet:: {id} ({queryName}): Table empty - {stopwatch.ElapsedMilliseconds}ms");
                     return new AiDbDataSet(_database);
                 }
                 // add table info to columns
@@ -105,30 +105,30 @@ namespace SelmeTix.Engine
                     dataColumn.ColumnName = queryName + "." + dataColumn.ColumnName;
                 }
                 //logger
-                _database.logger.LogTrace($"{stopWacthGuid} DataSet:: {id} ({queryName}): loading... - {stopwatch.ElapsedMilliseconds}ms");
+                _database.logger.LogTrace($"{stopwatchGuid} DataSet:: {id} ({queryName}): loading... - {stopwatch.ElapsedMilliseconds}ms");
                 // create table
                 var t = _database.LoadTable(queryName, table, DataSetScheme(query, table.Columns, options), options);
                 //logger
-                _database.logger.LogTrace($"{stopWacthGuid} DataSet:: {id} ({queryName}): loaded - {stopwatch.ElapsedMilliseconds}ms");
+                _database.logger.LogTrace($"{stopwatchGuid} DataSet:: {id} ({queryName}): loaded - {stopwatch.ElapsedMilliseconds}ms");
                 // we need to fill measures and calculated attrs
                 if (options.SchemeMode != AiDbTableSchemeMode.OnlyDbColumns)
                 {
                     //logger
-                    _database.logger.LogTrace($"{stopWacthGuid} DataSet:: {id} ({queryName}): FillMeasures start - {stopwatch.ElapsedMilliseconds}ms");
+                    _database.logger.LogTrace($"{stopwatchGuid} DataSet:: {id} ({queryName}): FillMeasures start - {stopwatch.ElapsedMilliseconds}ms");
                     // Measures come before formulas, so formulas and calendar columns work on a
                     // table whose measure columns are already filled.
                     FillMeasures(t);
                     //logger
-                    _database.logger.LogTrace($"{stopWacthGuid} DataSet:: {id} ({queryName}): FillFormulas start - {stopwatch.ElapsedMilliseconds}ms");
+                    _database.logger.LogTrace($"{stopwatchGuid} DataSet:: {id} ({queryName}): FillFormulas start - {stopwatch.ElapsedMilliseconds}ms");
                     FillFormulas(t, query);
                     //logger
-                    _database.logger.LogTrace($"{stopWacthGuid} DataSet:: {id} ({queryName}): Filled - {stopwatch.ElapsedMilliseconds}ms");
+                    _database.logger.LogTrace($"{stopwatchGuid} DataSet:: {id} ({queryName}): Filled - {stopwatch.ElapsedMilliseconds}ms");
                 }
                 _database.SetTable(queryName, t);
 
                 // and return results
                 //logger
-                _database.logger.LogTrace($"{stopWacthGuid} DataSet:: {id} ({queryName}): Finish - {stopwatch.ElapsedMilliseconds}ms");
+                _database.logger.LogTrace($"{stopwatchGuid} DataSet:: {id} ({queryName}): Finish - {stopwatch.ElapsedMilliseconds}ms");
                 return new AiDbDataSet(t);
             }
         }
@@ -271,7 +271,7 @@ namespace SelmeTix.Engine
                 return new AiDbDataSet(_database);
             }
 
-            IAiDbDataSet result = _cashe.Get(query, filter);
+            IAiDbDataSet result = _cache.Get(query, filter);
             if (result is null)
             {
                 result = DataSet(query.Id, options);
@@ -281,7 +281,7 @@ namespace SelmeTix.Engine
                     // the bare query id.
                     result = result.Where(r => filter.IsTrue(r));
                 }
-                _cashe.Save(query, filter, result);
+                _cache.Save(query, filter, result);
             }
 
             return result ?? new AiDbDataSet(_database); ;
@@ -291,7 +291,7 @@ namespace SelmeTix.Engine
         public void ClearCache()
         {
             _database.Tables.Clear();
-            _cashe.ClearCache();
+            _cache.ClearCache();
         }
 
         /// <summary>

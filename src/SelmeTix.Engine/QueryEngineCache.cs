@@ -6,15 +6,15 @@ using SelmeTix.Database.Model;
 namespace SelmeTix.Engine
 {
     /// <summary>
-    /// Keeps filtered data sets in memory per query and filter for CASHE_LIFETIME_MIN minutes. The
+    /// Keeps filtered data sets in memory per query and filter for CACHE_LIFETIME_MIN minutes. The
     /// dictionary has no locking of its own.
     /// </summary>
     public class QueryEngineCache : IQueryEngineCache
     {
-        private readonly Dictionary<string, DataSetChashed> _datasets = new Dictionary<string, DataSetChashed>();
+        private readonly Dictionary<string, DataSetCached> _datasets = new Dictionary<string, DataSetCached>();
 
 
-        internal static int CASHE_LIFETIME_MIN = 60; //60 min
+        internal static int CACHE_LIFETIME_MIN = 60; //60 min
 
         public QueryEngineCache()
         {
@@ -47,7 +47,7 @@ namespace SelmeTix.Engine
             }
             // Expired entries are not removed here; they stay until overwritten or until
             // ClearCache.
-            DataSetChashed dataset = _datasets[hash];
+            DataSetCached dataset = _datasets[hash];
             if (dataset is null || dataset.Expired())
             {
                 return null;
@@ -58,7 +58,7 @@ namespace SelmeTix.Engine
         public void Save(SourceQuery query, QueryFilter filter, IAiDbDataSet dataset)
         {
             string hash = Hash(query, filter);
-            _datasets[hash] = new DataSetChashed()
+            _datasets[hash] = new DataSetCached()
             {
                 dataset = new AiDbDataSet(dataset)
             };
@@ -70,16 +70,16 @@ namespace SelmeTix.Engine
         }
 
 
-        private class DataSetChashed
+        private class DataSetCached
         {
             internal IAiDbDataSet? dataset;
             private DateTime time = DateTime.Now;
 
             internal bool Expired()
             {
-                // An entry expires once it is older than CASHE_LIFETIME_MIN minutes measured on
+                // An entry expires once it is older than CACHE_LIFETIME_MIN minutes measured on
                 // local time. With 60, an entry saved at 10:00 is stale after 11:00.
-                return time < DateTime.Now.AddMinutes(-QueryEngineCache.CASHE_LIFETIME_MIN);
+                return time < DateTime.Now.AddMinutes(-QueryEngineCache.CACHE_LIFETIME_MIN);
             }
         }
 
