@@ -107,7 +107,7 @@ namespace SelmeTix.Engine
                 //logger
                 _database.logger.LogTrace($"{stopwatchGuid} DataSet:: {id} ({queryName}): loading... - {stopwatch.ElapsedMilliseconds}ms");
                 // create table
-                var t = _database.LoadTable(queryName, table, DataSetScheme(query, table.Columns, options), options);
+                var loadedTable = _database.LoadTable(queryName, table, DataSetScheme(query, table.Columns, options), options);
                 //logger
                 _database.logger.LogTrace($"{stopwatchGuid} DataSet:: {id} ({queryName}): loaded - {stopwatch.ElapsedMilliseconds}ms");
                 // we need to fill measures and calculated attrs
@@ -117,19 +117,19 @@ namespace SelmeTix.Engine
                     _database.logger.LogTrace($"{stopwatchGuid} DataSet:: {id} ({queryName}): FillMeasures start - {stopwatch.ElapsedMilliseconds}ms");
                     // Measures come before formulas, so formulas and calendar columns work on a
                     // table whose measure columns are already filled.
-                    FillMeasures(t);
+                    FillMeasures(loadedTable);
                     //logger
                     _database.logger.LogTrace($"{stopwatchGuid} DataSet:: {id} ({queryName}): FillFormulas start - {stopwatch.ElapsedMilliseconds}ms");
-                    FillFormulas(t, query);
+                    FillFormulas(loadedTable, query);
                     //logger
                     _database.logger.LogTrace($"{stopwatchGuid} DataSet:: {id} ({queryName}): Filled - {stopwatch.ElapsedMilliseconds}ms");
                 }
-                _database.SetTable(queryName, t);
+                _database.SetTable(queryName, loadedTable);
 
                 // and return results
                 //logger
                 _database.logger.LogTrace($"{stopwatchGuid} DataSet:: {id} ({queryName}): Finish - {stopwatch.ElapsedMilliseconds}ms");
-                return new AiDbDataSet(t);
+                return new AiDbDataSet(loadedTable);
             }
         }
 
@@ -163,9 +163,9 @@ namespace SelmeTix.Engine
         {
             Stopwatch stopwatch = new Stopwatch();
             stopwatch.Start();
-            string guid = $"{Guid.NewGuid()} FillFormulas {query.Name}";
+            string traceName = $"{Guid.NewGuid()} FillFormulas {query.Name}";
 
-            _database.logger.LogTrace($"{guid} start - {stopwatch.ElapsedMilliseconds}ms");
+            _database.logger.LogTrace($"{traceName} start - {stopwatch.ElapsedMilliseconds}ms");
 
             // 1) global loop for all columns for find created
             List<AiDbFormulaContainer> formulas = new List<AiDbFormulaContainer>();
@@ -199,7 +199,7 @@ namespace SelmeTix.Engine
                 }
             }
 
-            _database.logger.LogTrace($"{guid} step 1 - {stopwatch.ElapsedMilliseconds}ms");
+            _database.logger.LogTrace($"{traceName} step 1 - {stopwatch.ElapsedMilliseconds}ms");
 
 
             if (formulas.Any())
@@ -207,12 +207,12 @@ namespace SelmeTix.Engine
                 AiDbDataSetHelper.CalculateDatasetFormulas(dataset, formulas);
             }
 
-            _database.logger.LogTrace($"{guid} step 2 - {stopwatch.ElapsedMilliseconds}ms");
+            _database.logger.LogTrace($"{traceName} step 2 - {stopwatch.ElapsedMilliseconds}ms");
 
             // Calculate calendar cols
             AiDbDataSetHelper.CalculateRowCalendar(dataset, false);
 
-            _database.logger.LogTrace($"{guid} step 3 - {stopwatch.ElapsedMilliseconds}ms");
+            _database.logger.LogTrace($"{traceName} step 3 - {stopwatch.ElapsedMilliseconds}ms");
 
 
             if (formulas.Any()) {
@@ -226,7 +226,7 @@ namespace SelmeTix.Engine
 
             }
 
-            _database.logger.LogTrace($"{guid} step 4 - {stopwatch.ElapsedMilliseconds}ms");
+            _database.logger.LogTrace($"{traceName} step 4 - {stopwatch.ElapsedMilliseconds}ms");
         }
 
         /// <summary>

@@ -54,11 +54,11 @@ public class CsvQueryEngine : IProviderQueryEngine
 
             while (!sr.EndOfStream)
             {
-                var rows = sr.ReadLine()!.Split(query.Source.Connector.Separator);
+                var fields = sr.ReadLine()!.Split(query.Source.Connector.Separator);
                 var dr = dataTable.NewRow();
 
                 // A line with fewer fields than the header, such as a blank one, leaves the rest DBNull.
-                for (int i = 0; i < columns.Length && i < rows.Length; i++)
+                for (int i = 0; i < columns.Length && i < fields.Length; i++)
                 {
                     // Attributes are matched by "queryName.columnName", e.g. "Sales.Amount".
                     var type = _columnType(query, columns[i]);
@@ -74,18 +74,18 @@ public class CsvQueryEngine : IProviderQueryEngine
                                 // stored as its raw text.
                                 var pattern = _columnAttr(query, columns[i])?.TransformationRule?.IfNull("yyyy-MM-dd") ??
                                               "yyyy-MM-dd";
-                                dr[i] = DateTime.ParseExact(rows[i], pattern, CultureInfo.InvariantCulture);
+                                dr[i] = DateTime.ParseExact(fields[i], pattern, CultureInfo.InvariantCulture);
                             }
                             catch (Exception)
                             {
-                                dr[i] = rows[i];
+                                dr[i] = fields[i];
                             }
 
                             break;
                         case AiDbType.Integer:
                             {
                                 // A value that fails to parse leaves the cell DBNull.
-                                if (int.TryParse(rows[i], out var val))
+                                if (int.TryParse(fields[i], out var val))
                                     dr[i] = val;
                                 break;
                             }
@@ -94,18 +94,18 @@ public class CsvQueryEngine : IProviderQueryEngine
                                 // The current culture is tried first, then invariant with any
                                 // number style, so "1.5" still parses under a comma-decimal
                                 // culture.
-                                if (double.TryParse(rows[i], out var val))
+                                if (double.TryParse(fields[i], out var val))
                                 {
                                     dr[i] = val;
                                     break;
                                 }
 
-                                if (double.TryParse(rows[i], NumberStyles.Any, CultureInfo.InvariantCulture, out var val2))
-                                    dr[i] = val2;
+                                if (double.TryParse(fields[i], NumberStyles.Any, CultureInfo.InvariantCulture, out var invariantValue))
+                                    dr[i] = invariantValue;
                                 break;
                             }
                         default:
-                            dr[i] = rows[i] ?? "";
+                            dr[i] = fields[i] ?? "";
                             break;
                     }
                 }

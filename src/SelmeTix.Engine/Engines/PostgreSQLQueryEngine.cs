@@ -27,17 +27,17 @@ public class PostgreSQLQueryEngine : IProviderQueryEngine
                 connection.Open();
 
                 NpgsqlDataAdapter? adapter = new NpgsqlDataAdapter(query.Text, connection);
-                DataSet ds1 = new DataSet();
+                DataSet dataSet = new DataSet();
 
                 // With no options every row is filled; with options, MaxRow of 0 also reads all
                 // rows, since the adapter treats a maxRecords of 0 as unlimited.
                 if (options == null)
-                    adapter.Fill(ds1);
+                    adapter.Fill(dataSet);
                 else
-                    adapter.Fill(ds1, 0, options?.MaxRow ?? 0, "Table");
+                    adapter.Fill(dataSet, 0, options?.MaxRow ?? 0, "Table");
 
                 // Only the first result set is returned when the query yields several.
-                return ds1.Tables[0];
+                return dataSet.Tables[0];
             }
             catch (Exception ex)
             {

@@ -24,17 +24,17 @@ public class SQLQueryEngine : IProviderQueryEngine
                     .Replace("{password}", query.Source.Connector.Password);
                 connection.Open();
                 SqlDataAdapter adapter = new SqlDataAdapter(query.Text, connection);
-                DataSet ds1 = new DataSet();
+                DataSet dataSet = new DataSet();
 
                 // With no options every row is filled; with options, MaxRow of 0 also reads all
                 // rows, since the adapter treats a maxRecords of 0 as unlimited.
                 if (options == null)
-                    adapter.Fill(ds1);
+                    adapter.Fill(dataSet);
                 else
-                    adapter.Fill(ds1, 0, options?.MaxRow ?? 0, "Table");
+                    adapter.Fill(dataSet, 0, options?.MaxRow ?? 0, "Table");
 
                 // Only the first result set is returned when the query yields several.
-                return ds1.Tables[0];
+                return dataSet.Tables[0];
             }
             catch (Exception ex)
             {
