@@ -42,7 +42,7 @@ namespace SelmeTix.Engine
                  .ThenInclude(r => r.Connector)
                  .Include(r => r.Attrs)
                  .Where(r => !r.IsDeleted)
-                 .ToList(); ;
+                 .ToList();
             _database = AiDb;
             _cache = queryEngineCache;
             _formulaService = formulaService;
@@ -284,7 +284,7 @@ namespace SelmeTix.Engine
                 _cache.Save(query, filter, result);
             }
 
-            return result ?? new AiDbDataSet(_database); ;
+            return result ?? new AiDbDataSet(_database);
 
         }
 
