@@ -194,11 +194,11 @@ namespace SelmeTix.WinAgent
 
         private void KillProcess(SelmeTixApplication app)
         {
-            Process[] p = Process.GetProcessesByName(app.ProcessName);
-            if (p.Length > 0)
+            Process[] processes = Process.GetProcessesByName(app.ProcessName);
+            if (processes.Length > 0)
             {
                 // Only the first process with the name is killed. If none exists, nothing happens.
-                p[0].Kill();
+                processes[0].Kill();
             }
         }
 
