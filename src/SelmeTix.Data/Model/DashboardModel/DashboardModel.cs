@@ -324,13 +324,13 @@ public partial class DashboardWidget : DictionaryEntry, ICloneable
     {
         // The options are rebuilt on every call, and the Dashboard back-reference is skipped
         // through JsonIgnore, so serializing a widget does not loop back through its dashboard.
-        var op = new JsonSerializerOptions()
+        var options = new JsonSerializerOptions()
         {
             WriteIndented = true,
             Converters = { new JsonConverterDashboardNull() }
         };
 
-        return JsonSerializer.Serialize(this, op);
+        return JsonSerializer.Serialize(this, options);
     }
 
     /// <summary>
@@ -339,13 +339,13 @@ public partial class DashboardWidget : DictionaryEntry, ICloneable
     /// </summary>
     public static DashboardWidget FromJson(string value)
     {
-        var op = new JsonSerializerOptions()
+        var options = new JsonSerializerOptions()
         {
             WriteIndented = true,
             Converters = { new JsonConverterDashboardNull() }
         };
 
-        return JsonSerializer.Deserialize<DashboardWidget>(value,op);
+        return JsonSerializer.Deserialize<DashboardWidget>(value,options);
     }
 }
 
