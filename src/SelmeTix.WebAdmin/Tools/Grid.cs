@@ -1,7 +1,7 @@
 using Microsoft.EntityFrameworkCore.Storage;
 using System.Data.Common;
 
-namespace SelmeTix.Tools
+namespace SelmeTix.WebAdmin.Tools
 {
     /// <summary>
     /// A tabular result whose rows hold values by position. It does not check that a row's length

@@ -1,4 +1,4 @@
-namespace SelmeTix.Tools
+namespace SelmeTix.WebAdmin.Tools
 {
     /// <summary>
     /// How a Grid column shows its values.

@@ -1,5 +1,5 @@
 using SelmeTix.Data;
-using SelmeTix.ViewModels.Directory;
+using SelmeTix.WebAdmin.ViewModels.Directory;
 using SelmeTix.WebAdmin.Pages.Common;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;

@@ -4,7 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace SelmeTix.ViewModels.Directory
+namespace SelmeTix.WebAdmin.ViewModels.Directory
 {
     public class DirectoryColumn
     {

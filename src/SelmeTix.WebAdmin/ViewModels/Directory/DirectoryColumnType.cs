@@ -1,4 +1,4 @@
-namespace SelmeTix.ViewModels.Directory
+namespace SelmeTix.WebAdmin.ViewModels.Directory
 {
     /// <summary>
     /// How a directory column is shown and bound.

@@ -12,7 +12,7 @@ using System.Reflection;
 using SelmeTix.Data.Model.DashboardModel;
 using SelmeTix.Data.Model.SourceModel;
 
-namespace SelmeTix.ViewModels.Directory
+namespace SelmeTix.WebAdmin.ViewModels.Directory
 {
     /// <summary>
     /// Editable admin table over one entity set. Columns, Query and OnReadEntry have to be set

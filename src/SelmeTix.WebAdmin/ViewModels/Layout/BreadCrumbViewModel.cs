@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace SelmeTix.ViewModels.Layout
+namespace SelmeTix.WebAdmin.ViewModels.Layout
 {
       public class BreadCrumbViewModel
       {

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Security.Claims;
 
-namespace SelmeTix.ViewModels.Layout
+namespace SelmeTix.WebAdmin.ViewModels.Layout
 {
 
     public class SidebarViewModel
