@@ -1,4 +1,4 @@
-namespace ClientConfiguration
+namespace SelmeTix.WebAdmin
 {
       /// <summary>
       /// Where the client (dashboard) site is reached; the admin links "open dashboard" there.

@@ -1,4 +1,3 @@
-using ClientConfiguration;
 using SelmeTix.Data;
 using SelmeTix.Data.Identity;
 using SelmeTix.Database;
@@ -6,7 +5,6 @@ using SelmeTix.Engine;
 using SelmeTix.Engine.Engines;
 using SelmeTix.Formula;
 using SelmeTix.LicenseCore;
-using SelmeTix.WebAdmin;
 using SelmeTix.WebAdmin.Helpers;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
@@ -26,7 +24,7 @@ using System.Globalization;
 using Ralvelor.ServiceKit.TelegramBotService;
 using Ralvelor.ServiceKit.TelegramBotService.Configuration;
 
-namespace SelmeTix
+namespace SelmeTix.WebAdmin
 {
       /// <summary>
       /// Registers services and builds the request pipeline for the admin site.
