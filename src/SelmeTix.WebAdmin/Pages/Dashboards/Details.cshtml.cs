@@ -58,14 +58,12 @@ namespace SelmeTix.WebAdmin.Pages.Dashboards
             }
 
             // Every source query is loaded once here so QueryName can resolve names in memory.
-            var queries = await _context.SourceQueries.ToListAsync();
-            Queries = queries;
+            Queries = await _context.SourceQueries.ToListAsync();
 
             // The template is matched by name and stays null when no template has that name.
             if (!string.IsNullOrEmpty(Dashboard.Template))
             {
-                var template = await _context.DashboardTemplates.Where(r => r.Name == Dashboard.Template).FirstOrDefaultAsync();
-                Template = template;
+                Template = await _context.DashboardTemplates.Where(r => r.Name == Dashboard.Template).FirstOrDefaultAsync();
             }
 
             return Page();

@@ -28,11 +28,9 @@ namespace SelmeTix.WebAdmin.Pages.Dashboards
 
         public async Task OnGetAsync()
         {
-            var dashboards = await _context.Dashboards.Where(r => !r.IsDeleted).ToListAsync();
-            Dashboards = dashboards;
+            Dashboards = await _context.Dashboards.Where(r => !r.IsDeleted).ToListAsync();
 
-            var dashboardTemplate = await _context.DashboardTemplates.Where(r => !r.IsDeleted).ToListAsync();
-            DashboardTemplates = dashboardTemplate;
+            DashboardTemplates = await _context.DashboardTemplates.Where(r => !r.IsDeleted).ToListAsync();
         }
 
         /// <summary>
@@ -40,8 +38,7 @@ namespace SelmeTix.WebAdmin.Pages.Dashboards
         /// </summary>
         public override async Task<Data.Model.Common.BaseEditedEntity?> GetEntityAsync(Guid? id)
         {
-            var item = await _context.Dashboards.FirstOrDefaultAsync(r => r.Id == id);
-            return item;
+            return await _context.Dashboards.FirstOrDefaultAsync(r => r.Id == id);
         }
 
         public async Task<IActionResult> OnPostAsync(Guid itemid, string? action, int? value)

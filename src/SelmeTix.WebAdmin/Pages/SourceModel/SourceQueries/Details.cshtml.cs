@@ -59,14 +59,12 @@ namespace SelmeTix.WebAdmin.Pages.SourceModel.SourceQueries
 
         public async Task<IActionResult> OnGetDbPreview(Guid id)
         {
-            var res = await Preview(id, AiDbTableSchemeMode.OnlyDbColumns);
-            return res;
+            return await Preview(id, AiDbTableSchemeMode.OnlyDbColumns);
         }
 
         public async Task<IActionResult> OnGetSchemePreview(Guid id)
         {
-            var res = await Preview(id, AiDbTableSchemeMode.ColumnsFromQuery);
-            return res;
+            return await Preview(id, AiDbTableSchemeMode.ColumnsFromQuery);
         }
 
         public async Task<IActionResult> Preview(Guid id, AiDbTableSchemeMode schemeMode)
@@ -206,7 +204,7 @@ namespace SelmeTix.WebAdmin.Pages.SourceModel.SourceQueries
                 .Where(r => _queryAttrs.Contains(r.Id))
                 .ToList().ForEach(r => r.IsDeleted = true);
 
-            foreach (var column in ((List<AiDbColumn>)PreviewData.Scheme))
+            foreach (var column in PreviewData.Scheme)
             {
                 var queryAttr = SourceQuery.Attrs.FirstOrDefault(r => r.Name == column.Name);
                 if (queryAttr == null)

@@ -36,9 +36,8 @@ namespace SelmeTix.WebAdmin.Pages.SourceModel.SourceQueries
 
         public override async Task<BaseEditedEntity?> GetEntityAsync(Guid? id)
         {
-            var result = await _context.SourceQueries
+            return await _context.SourceQueries
                 .FirstOrDefaultAsync(r => r.Id == id);
-            return result;
         }
 
         public List<Dashboard> ConnectedDasboard(Guid queryId)
