@@ -43,18 +43,18 @@ namespace SelmeTix.WebAdmin.Pages.SourceModel.SourceQueries
 
         public async override Task<IActionResult> OnGetDeleteConfirmed(Guid? id)
         {
-            var query = await _context.SourceQueryAttrs
+            var attr = await _context.SourceQueryAttrs
                                     .FirstOrDefaultAsync(r => r.Id == id);
-            if (query == null)
+            if (attr == null)
                 return NotFound();
 
-            var dashboards = await _context.DashboardWidgetItems
+            var widgetItems = await _context.DashboardWidgetItems
                                         .Where(r => r.SourceQueryItemId == id).ToListAsync();
-            _context.RemoveRange(dashboards);
-            _context.Remove(query);
+            _context.RemoveRange(widgetItems);
+            _context.Remove(attr);
 
             await _context.SaveChangesAsync();
-            return RedirectToPage(new { Id = query.QueryId });
+            return RedirectToPage(new { Id = attr.QueryId });
         }
 
         public async Task<IActionResult> OnGetDbPreview(Guid id)
@@ -143,14 +143,14 @@ namespace SelmeTix.WebAdmin.Pages.SourceModel.SourceQueries
             }    
             if (!isChecked && queryAttr == null)
             {
-                var tp = AiDbColumnType.Measure;
+                var attrType = AiDbColumnType.Measure;
                 if (!SourceQuery.Attrs.Any(r => !r.IsDeleted && r.AttrType == AiDbColumnType.Data))
-                    tp = AiDbColumnType.Data;
+                    attrType = AiDbColumnType.Data;
                 else if (!SourceQuery.Attrs.Any(r => !r.IsDeleted && r.AttrType == AiDbColumnType.Geo))
-                    tp = AiDbColumnType.Geo;
+                    attrType = AiDbColumnType.Geo;
                 SourceQuery.Attrs.Add(new SourceQueryAttr
                 {
-                    AttrType = tp,
+                    AttrType = attrType,
                     Name = columnname,
                     Title = columnname.Split(".").ToList().LastOrDefault(),
                     IsCalculated = false,
@@ -196,12 +196,12 @@ namespace SelmeTix.WebAdmin.Pages.SourceModel.SourceQueries
                 SchemeMode = schemeMode,
                 FromCache = false
             });
-            var _queryAttrs = SourceQuery.Attrs
+            var nonFormulaAttrIds = SourceQuery.Attrs
                                 .Where(r => r.AttrType != AiDbColumnType.Formula)
                                 .Select(r => r.Id).ToList();
 
             SourceQuery.Attrs
-                .Where(r => _queryAttrs.Contains(r.Id))
+                .Where(r => nonFormulaAttrIds.Contains(r.Id))
                 .ToList().ForEach(r => r.IsDeleted = true);
 
             foreach (var column in PreviewData.Scheme)
@@ -220,10 +220,10 @@ namespace SelmeTix.WebAdmin.Pages.SourceModel.SourceQueries
                 queryAttr.IsDeleted = false;
 
             }
-            var _fordelete = SourceQuery.Attrs.Where(r => r.IsDeleted).Select(r => r.Id).ToList();
-            var dashboards = await _context.DashboardWidgetItems
-                                        .Where(r => r.SourceQueryItemId != null && _fordelete.Contains(r.SourceQueryItemId ?? Guid.Empty)).ToListAsync();
-            _context.DashboardWidgetItems.RemoveRange(dashboards);
+            var deletedAttrIds = SourceQuery.Attrs.Where(r => r.IsDeleted).Select(r => r.Id).ToList();
+            var widgetItems = await _context.DashboardWidgetItems
+                                        .Where(r => r.SourceQueryItemId != null && deletedAttrIds.Contains(r.SourceQueryItemId ?? Guid.Empty)).ToListAsync();
+            _context.DashboardWidgetItems.RemoveRange(widgetItems);
             SourceQuery.Attrs.RemoveAll(r => r.IsDeleted);
 
             await _context.SaveChangesAsync();

@@ -39,13 +39,13 @@ namespace SelmeTix.WebAdmin.Pages.SourceModel.SourceQueries
                 return NotFound();
             }
 
-            var r = await _context.SourceQueries
+            var query = await _context.SourceQueries
                 .FirstOrDefaultAsync(m => m.Id == id);
 
 
             // An unknown or missing id opens a blank query instead of NotFound, so this page
             // serves for both editing and creating.
-            SourceQuery = r ?? new SourceQuery();
+            SourceQuery = query ?? new SourceQuery();
 
             return Page();
         }
@@ -59,22 +59,22 @@ namespace SelmeTix.WebAdmin.Pages.SourceModel.SourceQueries
             }
 
             
-            var _query = await _context.SourceQueries.FirstOrDefaultAsync(m => m.Id == SourceQuery.Id);
+            var query = await _context.SourceQueries.FirstOrDefaultAsync(m => m.Id == SourceQuery.Id);
 
-            if (_query == null)
+            if (query == null)
             {
                 // No stored query matches the posted id, so the form is saved as a new query
                 // rather than rejected.
-                _context.Add(_query = new SourceQuery());
+                _context.Add(query = new SourceQuery());
             }
 
 
-            _query.FillFromRequest(Request, "SourceQuery.Id");
+            query.FillFromRequest(Request, "SourceQuery.Id");
 
             await _context.SaveChangesAsync();
 
             // The redirect reads the id from the saved entity, not from the form.
-            return RedirectToPage("./Details", new { id = _query.Id });
+            return RedirectToPage("./Details", new { id = query.Id });
         }
 
 
