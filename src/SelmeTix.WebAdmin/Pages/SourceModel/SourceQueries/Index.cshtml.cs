@@ -40,7 +40,7 @@ namespace SelmeTix.WebAdmin.Pages.SourceModel.SourceQueries
                 .FirstOrDefaultAsync(r => r.Id == id);
         }
 
-        public List<Dashboard> ConnectedDasboard(Guid queryId)
+        public List<Dashboard> ConnectedDashboards(Guid queryId)
         {
             return Widgets.Where(r => !r.IsDeleted && r.QueryId == queryId && r.Dashboard != null && !r.Dashboard.IsDeleted)
                     .Select(r => r.Dashboard)
