@@ -106,10 +106,10 @@ namespace SelmeTix.WebAdmin.Pages.Dashboards
                 //Игнорируем
                 return new JsonResult("NotFound");
             }
-            DashboardWidget? envWidgetModel = null;
+            DashboardWidget? afterWidgetModel = null;
             if (!GuidHelper.IsNullOrEmpty(after))
             {
-                envWidgetModel = _context.DashboardWidgets.FirstOrDefault(r => r.Id == after);
+                afterWidgetModel = _context.DashboardWidgets.FirstOrDefault(r => r.Id == after);
             }
 
             widgetModel.TemplateCradle = cradle;
@@ -124,7 +124,7 @@ namespace SelmeTix.WebAdmin.Pages.Dashboards
             {
                 otherWidgetModels.Add(widgetModel);
             }
-            widgetModel.OrderNum = (envWidgetModel?.OrderNum ?? 0) + 1;
+            widgetModel.OrderNum = (afterWidgetModel?.OrderNum ?? 0) + 1;
 
             //Пересчитываем
             var sort = 1;

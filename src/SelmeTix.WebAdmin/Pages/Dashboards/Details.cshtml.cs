@@ -205,14 +205,14 @@ namespace SelmeTix.WebAdmin.Pages.Dashboards
             if (dashboard == null)
                 return;
 
-            var _dashboard = await _context.Dashboards.Include(r => r.Widgets).FirstOrDefaultAsync(m => m.Id == id);
-            if (_dashboard == null)
+            var target = await _context.Dashboards.Include(r => r.Widgets).FirstOrDefaultAsync(m => m.Id == id);
+            if (target == null)
                 return;
 
             // The old widgets are removed and saved before the imported ones are added.
-            if (_dashboard.Widgets.Count > 0)
+            if (target.Widgets.Count > 0)
             {
-                _context.DashboardWidgets.RemoveRange(_dashboard.Widgets);
+                _context.DashboardWidgets.RemoveRange(target.Widgets);
                 await _context.SaveChangesAsync();
             }
 
@@ -220,7 +220,7 @@ namespace SelmeTix.WebAdmin.Pages.Dashboards
             {
                 // Each imported widget goes through the DashboardWidget constructor and is
                 // attached to this dashboard.
-                _dashboard.Widgets.Add(new DashboardWidget(item));
+                target.Widgets.Add(new DashboardWidget(item));
             }
             await _context.SaveChangesAsync();
         }

@@ -27,10 +27,10 @@ namespace SelmeTix.WebAdmin.Pages.Dashboards
 
         public async Task<IActionResult> OnGetAsync(Guid? id)
         {
-            var wh = await _context.Dashboards.FirstOrDefaultAsync(m => m.Id == id);
+            var dashboard = await _context.Dashboards.FirstOrDefaultAsync(m => m.Id == id);
             // A missing or unknown id yields a blank Dashboard, so the form works as a create
             // form.
-            Dashboard = wh ?? new Dashboard();
+            Dashboard = dashboard ?? new Dashboard();
 
             return Page();
         }

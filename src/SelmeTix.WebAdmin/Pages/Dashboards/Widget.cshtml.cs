@@ -61,25 +61,25 @@ namespace SelmeTix.WebAdmin.Pages.Dashboards
 
         public async Task<IActionResult> OnGetCreateCopyAsync(Guid? id)
         {
-            var _widget = await _context.DashboardWidgets
+            var widget = await _context.DashboardWidgets
                 .Include(w => w.Dashboard)
                 .Include(r => r.Items)
                 .Include(s => s.Filters)
                 .FirstOrDefaultAsync(m => m.Id == id);
 
-            if (_widget == null)
+            if (widget == null)
             {
                 return NotFound();
             }
 
-            DashboardWidget = _widget.Clone<DashboardWidget>();
-            DashboardWidget.Name = _widget.Name + "_copy";
+            DashboardWidget = widget.Clone<DashboardWidget>();
+            DashboardWidget.Name = widget.Name + "_copy";
             DashboardWidget.IsActive = false;
             DashboardWidget.IsVisible = false;
             await UpdateCradlePositionAsync(DashboardWidget.DashboardId, DashboardWidget.TemplateCradle);
 
             DashboardWidget.Items = new();
-            foreach (var item in _widget.Items)
+            foreach (var item in widget.Items)
             {
                 var newItem = item.Clone<DashboardWidgetItem>();
                 newItem.SourceQueryItem = item.SourceQueryItem;
@@ -87,7 +87,7 @@ namespace SelmeTix.WebAdmin.Pages.Dashboards
             }
 
             DashboardWidget.Filters = new();
-            foreach (var item in _widget.Filters)
+            foreach (var item in widget.Filters)
             {
                 DashboardWidget.Filters.Add(item.Clone<DashboardWidgetFilter>());
             }
@@ -96,7 +96,7 @@ namespace SelmeTix.WebAdmin.Pages.Dashboards
             await _context.SaveChangesAsync();
 
 
-            return RedirectToPage("Details", new { id = _widget.DashboardId });
+            return RedirectToPage("Details", new { id = widget.DashboardId });
         }
 
         private async Task UpdateCradlePositionAsync(Guid dashboardId, string cradle)
