@@ -109,15 +109,15 @@ namespace SelmeTix.WebAdmin.ViewModels.Directory
             return AddColumn(name, title, columnType, DirectoryColumnFlags.Default);
         }
 
-        public DirectoryGrid AddColumn(string name, string title, DirectoryColumnType columnType, DirectoryColumnFlags columnEditable)
+        public DirectoryGrid AddColumn(string name, string title, DirectoryColumnType columnType, DirectoryColumnFlags columnFlags)
         {
-            Columns.Add(new DirectoryColumn(this) { Name = name, Title = title, ColumnType = columnType, ColumnFlags = columnEditable });
+            Columns.Add(new DirectoryColumn(this) { Name = name, Title = title, ColumnType = columnType, ColumnFlags = columnFlags });
             return this;
         }
 
-        public DirectoryGrid AddColumnEnum(string name, string title, Type type, DirectoryColumnFlags columnEditable)
+        public DirectoryGrid AddColumnEnum(string name, string title, Type type, DirectoryColumnFlags columnFlags)
         {
-            Columns.Add(new DirectoryColumn(this) { Name = name, Title = title, ColumnType = DirectoryColumnType.Enum, EnumType = type, ColumnFlags = columnEditable });
+            Columns.Add(new DirectoryColumn(this) { Name = name, Title = title, ColumnType = DirectoryColumnType.Enum, EnumType = type, ColumnFlags = columnFlags });
             return this;
         }
 
