@@ -62,11 +62,11 @@ namespace SelmeTix.WebAdmin.Tools
         /// Copies the reader's current record by ordinal, so Read() must have returned true first.
         /// Database nulls stay as DBNull.Value.
         /// </summary>
-        public GridRow(DbDataReader x)
+        public GridRow(DbDataReader reader)
         {
-            for (var i = 0; i < x.FieldCount; i++)
+            for (var i = 0; i < reader.FieldCount; i++)
             {
-                Add(x[i]);
+                Add(reader[i]);
             }
         }
 
@@ -75,19 +75,19 @@ namespace SelmeTix.WebAdmin.Tools
         /// Copies references into a new list, so later changes to the source collection do not
         /// reach the row.
         /// </summary>
-        public GridRow(string[] x)
+        public GridRow(string[] values)
         {
-            for (var i = 0; i < x.Length; i++)
+            for (var i = 0; i < values.Length; i++)
             {
-                Add(x[i]);
+                Add(values[i]);
             }
         }
 
-        public GridRow(List<object> x)
+        public GridRow(List<object> values)
         {
-            for (var i = 0; i < x.Count(); i++)
+            for (var i = 0; i < values.Count(); i++)
             {
-                Add(x[i]);
+                Add(values[i]);
             }
         }
     }
