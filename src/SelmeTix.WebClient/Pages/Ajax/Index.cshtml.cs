@@ -70,7 +70,7 @@ namespace SelmeTix.WebClient.Pages.Ajax
 		{
 			// Counts every visible widget with a query, so a query shared by several widgets is
 			// run and counted once per widget.
-			int rCount = 0;
+			int queryCount = 0;
 			// Widgets must be included, because their visibility is filtered in memory below.
 			var list = _context.Dashboards.Include(r=>r.Widgets).Where(r => r.Published).ToList();
 			foreach(var d in list)
@@ -79,7 +79,7 @@ namespace SelmeTix.WebClient.Pages.Ajax
 				{
 					if(w.QueryId!=null)
 					{
-						rCount++;
+						queryCount++;
 						// The query result is discarded; only running the query matters. QueryId
 						// is checked above, so Guid.Empty is never passed.
 						_engine.DataSet(w.QueryId ?? Guid.Empty);
@@ -87,7 +87,7 @@ namespace SelmeTix.WebClient.Pages.Ajax
 				}
 			}
 			// заглушка для разогрева
-			return StatusCode(200, rCount);
+			return StatusCode(200, queryCount);
 		}
 
 		/// <summary>
@@ -101,52 +101,52 @@ namespace SelmeTix.WebClient.Pages.Ajax
 		public IActionResult OnGetData(Guid id, string? filter)
 		{
 			_logger.LogInformation($"OnGetData {id} - start");
-			var dWidget = _context.DashboardWidgets
+			var widget = _context.DashboardWidgets
 									.Include(r => r.Items).ThenInclude(r => r.SourceQueryItem)
 									.Include(r => r.Filters)
 									.Include(r => r.Query)
 									.FirstOrDefault(r => r.Id == id);
 			// An unknown widget id gives 400, as does a widget type with no case below.
-			if (dWidget == null)
+			if (widget == null)
 			{
 				return BadRequest();
 			}
-			var wWidget = new WidgetItemViewModel(_container, dWidget, _formulaService);
+			var widgetModel = new WidgetItemViewModel(_container, widget, _formulaService);
 			// The filter must be added before the next line, because QueryFilter is read when the
 			// query runs.
-			wWidget.AddFilter(filter);
-			wWidget.AddData(_engine.DataSet(dWidget.Query, wWidget.Columns, wWidget.QueryFilter));
+			widgetModel.AddFilter(filter);
+			widgetModel.AddData(_engine.DataSet(widget.Query, widgetModel.Columns, widgetModel.QueryFilter));
 
-			_logger.LogInformation($"OnGetData {id} - data { dWidget.Name}");
-			switch (dWidget.WidgetType)
+			_logger.LogInformation($"OnGetData {id} - data { widget.Name}");
+			switch (widget.WidgetType)
 			{
 				case WidgetType.Filter:
 				case WidgetType.FilterMulty:
-					return GetFilterData(wWidget);
+					return GetFilterData(widgetModel);
 
 				case WidgetType.Line:
 				case WidgetType.Bar:
 				{
 					Console.WriteLine();
-					return GetChart2Data(wWidget);
+					return GetChart2Data(widgetModel);
 				}
 				case WidgetType.Pie:
-					return GetPieData(wWidget);
+					return GetPieData(widgetModel);
 
 				case WidgetType.Value:
-					return dWidget.GetFeatures().WidgetSubType == "Speedometer" ? GetSpeedometerData(wWidget) : GetValueData(wWidget);
+					return widget.GetFeatures().WidgetSubType == "Speedometer" ? GetSpeedometerData(widgetModel) : GetValueData(widgetModel);
 
 				case WidgetType.Grid:
-					return dWidget.GetFeatures().WidgetSubType == "Schedule" ? GetScheduleData(wWidget) : GetGridData(wWidget);
+					return widget.GetFeatures().WidgetSubType == "Schedule" ? GetScheduleData(widgetModel) : GetGridData(widgetModel);
 
 				case WidgetType.Matrix:
-					return GetMatrixData(wWidget);
+					return GetMatrixData(widgetModel);
 
 				case WidgetType.Card:
-					return GetCardData(wWidget);
+					return GetCardData(widgetModel);
 
 				case WidgetType.Custom:
-					return GetCustomData(wWidget);
+					return GetCustomData(widgetModel);
 
 				default:
 					return BadRequest();
@@ -212,12 +212,12 @@ namespace SelmeTix.WebClient.Pages.Ajax
 			// Columns are positional: first is x, second is y, and an optional third splits rows
 			// into series. Items are read by the same index as Columns.
 			cont.xColumn = item.Columns.FirstOrDefault();
-			var _xColumn = item.Items.FirstOrDefault();
+			var xItem = item.Items.FirstOrDefault();
 			cont.yColumn = item.Columns.Skip(1).FirstOrDefault();
-			var _yColumn = item.Items.Skip(1).FirstOrDefault();
+			var yItem = item.Items.Skip(1).FirstOrDefault();
 
 			cont.zColumn = item.Columns.Skip(2).FirstOrDefault();
-			var _zColumn = item.Items.Skip(2).FirstOrDefault();
+			var zItem = item.Items.Skip(2).FirstOrDefault();
 
 			cont.TopN = item.Widget.GetFeatures().TopN ?? MAX_CHART_ROW_COUNT;
 
@@ -250,20 +250,20 @@ namespace SelmeTix.WebClient.Pages.Ajax
 			}
 
 			// формат x
-			if (!string.IsNullOrEmpty(_xColumn.DataFormat))
+			if (!string.IsNullOrEmpty(xItem.DataFormat))
 			{
-				cont.xaxis = cont.xaxis.Select(x => x = _GetFormatedData(x, _xColumn.DataFormat)).ToList();
+				cont.xaxis = cont.xaxis.Select(x => x = _GetFormattedData(x, xItem.DataFormat)).ToList();
 			}
 
 			// формат z
-			if (!string.IsNullOrEmpty(_zColumn?.DataFormat))
+			if (!string.IsNullOrEmpty(zItem?.DataFormat))
 			{
 				for(int sx=0;sx < cont.series.Count;sx++)
 				{
 					// Series are named from z values, so their names take the z format too.
-					cont.series[sx].name = _GetFormatedData(cont.series[sx].name, _zColumn.DataFormat).ToString();
+					cont.series[sx].name = _GetFormattedData(cont.series[sx].name, zItem.DataFormat).ToString();
 				}
-				cont.zaxis = cont.zaxis.Select(x => x = _GetFormatedData(x, _zColumn.DataFormat)).ToList();
+				cont.zaxis = cont.zaxis.Select(x => x = _GetFormattedData(x, zItem.DataFormat)).ToList();
 			}
 
 			var res = new { series = cont.series, xaxis = cont.xaxis };
@@ -275,7 +275,7 @@ namespace SelmeTix.WebClient.Pages.Ajax
 		/// Matches the format name case-insensitively; a value that no rule matches is returned
 		/// unchanged.
 		/// </summary>
-		private object _GetFormatedData(object? x, string fmt)
+		private object _GetFormattedData(object? x, string fmt)
 		{
 			if (fmt.ToLower()=="monthname") 
 			{
@@ -330,7 +330,7 @@ namespace SelmeTix.WebClient.Pages.Ajax
 
 			var col2 = isSimpleMap ? col1 : item.Columns.Skip(1).FirstOrDefault();
 			var col3 = item.Columns.LastOrDefault();
-			var itn3 = item.Items.LastOrDefault();
+			var lastItem = item.Items.LastOrDefault();
 			if (col1 == null || col3 == null)
 			{
 				return new JsonResult(result);
@@ -358,10 +358,10 @@ namespace SelmeTix.WebClient.Pages.Ajax
 			{
 				foreach (DataRow dr in item.Data)
 				{
-					var _val = dr[col2.Name];
-					if (_val != DBNull.Value)
+					var seriesKey = dr[col2.Name];
+					if (seriesKey != DBNull.Value)
 					{
-						serie[_val] = dr[col2.Name];
+						serie[seriesKey] = dr[col2.Name];
 					}
 				}
 			}
@@ -379,8 +379,8 @@ namespace SelmeTix.WebClient.Pages.Ajax
 					// stays a gap rather than zero.
 					res0[r.Key] = null;
 				}
-				var cash = new Dictionary<object, List<string>>();
-				var cashAvr = new Dictionary<object, int>();
+				var uniqueValues = new Dictionary<object, List<string>>();
+				var avgCounts = new Dictionary<object, int>();
 				foreach (DataRow dr in item.Data)
 				{
 					if (isSimpleMap || dr[col2.Name].ToString() == d.Value.ToString())
@@ -396,25 +396,25 @@ namespace SelmeTix.WebClient.Pages.Ajax
 								var uniqueKey = dr.AsString(col3.Name) ?? "";
 								// Counts each distinct value of the last column once per x value;
 								// a null value counts as an empty string.
-								if (!cash.ContainsKey(dr[col1.Name]))
+								if (!uniqueValues.ContainsKey(dr[col1.Name]))
 								{
-									cash[dr[col1.Name]] = new List<string>();
+									uniqueValues[dr[col1.Name]] = new List<string>();
 								}
-								if (cash[dr[col1.Name]].Contains(uniqueKey))
+								if (uniqueValues[dr[col1.Name]].Contains(uniqueKey))
 								{
 									break;
 								}
 								res0[dr[col1.Name]] = (rt ?? 0) + 1;
-								cash[dr[col1.Name]].Add(uniqueKey);
+								uniqueValues[dr[col1.Name]].Add(uniqueKey);
 								break;
 
 							case AiDbColumnAggrFunction.Avg:
-								var _val = dr.AsDouble(col3.Name);
-								if (!cashAvr.ContainsKey(dr[col1.Name]))
+								var avgVal = dr.AsDouble(col3.Name);
+								if (!avgCounts.ContainsKey(dr[col1.Name]))
 								{
-									cashAvr[dr[col1.Name]] = 0;
+									avgCounts[dr[col1.Name]] = 0;
 								}
-								cashAvr[dr[col1.Name]]++;
+								avgCounts[dr[col1.Name]]++;
 								rt = res0[dr[col1.Name]];
 								if (rt == null)
 								{
@@ -422,7 +422,7 @@ namespace SelmeTix.WebClient.Pages.Ajax
 								}
 								// Running mean over the rows seen so far for this x value; values
 								// 2, 4, 9 give 2, then (2*1+4)/2=3, then (3*2+9)/3=5.
-								res0[dr[col1.Name]] = (((res0[dr[col1.Name]] * (cashAvr[dr[col1.Name]] - 1)) + _val) / cashAvr[dr[col1.Name]]);
+								res0[dr[col1.Name]] = (((res0[dr[col1.Name]] * (avgCounts[dr[col1.Name]] - 1)) + avgVal) / avgCounts[dr[col1.Name]]);
 								break;
 
 							case AiDbColumnAggrFunction.Max:
@@ -455,11 +455,11 @@ namespace SelmeTix.WebClient.Pages.Ajax
 				var total = res0.OrderBy(r => r.Key.ToSortable()).Take(topN);
 				if (isSimpleMap)
 				{
-					if(itn3.Sort == AiDbColumnSort.Asc)
+					if(lastItem.Sort == AiDbColumnSort.Asc)
 					{
 						total = res0.OrderBy(r => r.Value.ToSortable()).Take(topN);
 					}
-                    if (itn3.Sort == AiDbColumnSort.Desc)
+                    if (lastItem.Sort == AiDbColumnSort.Desc)
                     {
                         total = res0.OrderByDescending(r => r.Value.ToSortable()).Take(topN);
                     }
@@ -484,7 +484,7 @@ namespace SelmeTix.WebClient.Pages.Ajax
 			}
 
 			// сортировка по значениям общая (Bar)
-			if (!isSimpleMap && itn3.Sort == AiDbColumnSort.Asc)
+			if (!isSimpleMap && lastItem.Sort == AiDbColumnSort.Asc)
 			{
 				// Orders series by the sum of their data points, with null points counted as 0;
 				// data 1, null, 4 weighs 5.
@@ -492,7 +492,7 @@ namespace SelmeTix.WebClient.Pages.Ajax
 				(data["series"] as JsonArray).Clear();
 				data["series"] = new JsonArray(s1);
 			}
-			if (!isSimpleMap && itn3.Sort == AiDbColumnSort.Desc)
+			if (!isSimpleMap && lastItem.Sort == AiDbColumnSort.Desc)
 			{
 				var s1 = (data["series"] as JsonArray).OrderByDescending(r => _getValueWeight(r)).ToArray();
 				(data["series"] as JsonArray).Clear();
@@ -529,7 +529,7 @@ namespace SelmeTix.WebClient.Pages.Ajax
 			}
 			var keyColumnName = col1.Name;
 			var dataColumnName = col3.Name;
-			var itn3 = item.Items.LastOrDefault();
+			var lastItem = item.Items.LastOrDefault();
 
 			// Группировать и отсортировать данные в статистике
 			var data = item.Data.Where(row => !string.IsNullOrEmpty(row.AsString(keyColumnName))).GroupBy(
@@ -539,11 +539,11 @@ namespace SelmeTix.WebClient.Pages.Ajax
 			).ToList();
 
 			// Uses the sort of the last item; with no sort, slices are ordered by label.
-			if (itn3.Sort == AiDbColumnSort.Asc)
+			if (lastItem.Sort == AiDbColumnSort.Asc)
 			{
 				data = data.OrderBy(r => r.sum).ToList();
 			}
-			else if (itn3.Sort == AiDbColumnSort.Desc)
+			else if (lastItem.Sort == AiDbColumnSort.Desc)
 			{
 				data = data.OrderByDescending(r => r.sum).ToList();
 			}
