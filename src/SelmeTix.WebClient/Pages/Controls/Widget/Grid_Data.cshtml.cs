@@ -53,29 +53,29 @@ namespace SelmeTix.WebClient.Pages.Controls.Widget
 
 string Id = $"{Model.Widget.Id}";
 
-var wstyle = Model.Widget;
+var widget = Model.Widget;
 string style = "";
-if (!string.IsNullOrEmpty(wstyle.x) || !string.IsNullOrEmpty(wstyle.y))
+if (!string.IsNullOrEmpty(widget.x) || !string.IsNullOrEmpty(widget.y))
 {
-	style = $"position: absolute; top: {wstyle.y}; left: {wstyle.x}; ";
+	style = $"position: absolute; top: {widget.y}; left: {widget.x}; ";
 }
-if (!string.IsNullOrEmpty(wstyle.width))
+if (!string.IsNullOrEmpty(widget.width))
 {
-	style += $"width: {wstyle.width}; min-width: {wstyle.width}; max-width: {wstyle.width}; ";
+	style += $"width: {widget.width}; min-width: {widget.width}; max-width: {widget.width}; ";
 }
-if (!string.IsNullOrEmpty(wstyle.height))
+if (!string.IsNullOrEmpty(widget.height))
 {
-	style += $"height: {wstyle.height}; min-height: {wstyle.height}; max-height: {wstyle.height}; overflow-y: auto; ";
+	style += $"height: {widget.height}; min-height: {widget.height}; max-height: {widget.height}; overflow-y: auto; ";
 }
 
 var sumValues = new Dictionary<Guid, double>();
 var colStyles = new Dictionary<Guid, string>();
 
-var gc = Model.GroupingColumns();
+var groupingColumns = Model.GroupingColumns();
 var groupedItems = Model.GroupingWidgetItems();
 var w = Model.Widget.GetProperties();
-var f = Model.Widget.GetFeatures();
-var TopN = f.TopN ?? 1000;
+var features = Model.Widget.GetFeatures();
+var TopN = features.TopN ?? 1000;
 var MoreAfter = Model.Widget.GetFeatures().MoreAfter ?? 20;
 
 #line default
@@ -265,9 +265,9 @@ WriteAttributeValue("", 2907, Model.Widget.Id, 2907, 16, false);
 #nullable restore
 #line 118 "D:\Workfolders\DashStudio\WebClient\Areas\Controls\Pages\Widget\Grid_Data.cshtml"
             string publishedEvents = "";
-            if (f.PublishEvents!=null)
+            if (features.PublishEvents!=null)
             {
-                foreach (string pEvent in f.PublishEvents)
+                foreach (string pEvent in features.PublishEvents)
                 {
                     publishedEvents += $"document.dashboardManager.sendEvent('{Id}', '{pEvent}', '{System.Web.HttpUtility.JavaScriptStringEncode(row.SafeGetValue(pEvent)?.ToString())}'); ";
                 }
@@ -368,11 +368,11 @@ WriteAttributeValue(" ", 3792, Model.ColumnAlign(col), 3793, 26, false);
 #nullable disable
             WriteLiteral("    <!-- GROUPPED TABLE -->\r\n");
         // The summary's counters run over all the rows, per column.
-        var groupedCounter = new Dictionary<string, int>();
-        var topNcounter = new Dictionary<string, int>();
+        var valueCounts = new Dictionary<string, int>();
+        var avgCounts = new Dictionary<string, int>();
 #nullable restore
 #line 140 "D:\Workfolders\DashStudio\WebClient\Areas\Controls\Pages\Widget\Grid_Data.cshtml"
-        foreach (var row in Model.Data.GroupBy(gc)
+        foreach (var row in Model.Data.GroupBy(groupingColumns)
             .OrderBy( Model.SortingColumns() ).Take(TopN))
         {
             i++;
@@ -439,9 +439,9 @@ WriteAttributeValue("", 4286, Model.Widget.Id, 4286, 16, false);
 #nullable restore
 #line 154 "D:\Workfolders\DashStudio\WebClient\Areas\Controls\Pages\Widget\Grid_Data.cshtml"
             string publishedEvents = "";
-            if (f.PublishEvents!=null)
+            if (features.PublishEvents!=null)
             {
-                foreach (string pEvent in f.PublishEvents)
+                foreach (string pEvent in features.PublishEvents)
                 {
                     publishedEvents += $"document.dashboardManager.sendEvent('{Id}', '{pEvent}', '{System.Web.HttpUtility.JavaScriptStringEncode(row.SafeGetValue(pEvent)?.ToString())}'); ";
                 }
@@ -554,9 +554,9 @@ WriteAttributeValue(" ", 5448, Model.ColumnAlign(col), 5449, 26, false);
                         sumValues[col.Id]+= Convert.ToDouble(value);
                         break;
                     case AiDbColumnAggrFunction.Avg:
-                        if (!topNcounter.ContainsKey(col.Id.ToString())) { topNcounter[col.Id.ToString()] = 0; }
-                        topNcounter[col.Id.ToString()]++;
-                        sumValues[col.Id] = ((sumValues[col.Id] * (topNcounter[col.Id.ToString()] - 1)) + Convert.ToDouble(value)) / topNcounter[col.Id.ToString()];
+                        if (!avgCounts.ContainsKey(col.Id.ToString())) { avgCounts[col.Id.ToString()] = 0; }
+                        avgCounts[col.Id.ToString()]++;
+                        sumValues[col.Id] = ((sumValues[col.Id] * (avgCounts[col.Id.ToString()] - 1)) + Convert.ToDouble(value)) / avgCounts[col.Id.ToString()];
                         break;
                     case AiDbColumnAggrFunction.Min:
                         sumValues[col.Id] = i == 1 ? Convert.ToDouble(value) : Math.Min(sumValues[col.Id], Convert.ToDouble(value));
@@ -568,8 +568,8 @@ WriteAttributeValue(" ", 5448, Model.ColumnAlign(col), 5449, 26, false);
                         sumValues[col.Id]+=1;
                         break;   
                     case AiDbColumnAggrFunction.Uniques:
-                        if (!groupedCounter.ContainsKey(col.Id + key)) { groupedCounter[col.Id + key] = 0; sumValues[col.Id] += 1; }
-                        groupedCounter[col.Id + key]+=1;
+                        if (!valueCounts.ContainsKey(col.Id + key)) { valueCounts[col.Id + key] = 0; sumValues[col.Id] += 1; }
+                        valueCounts[col.Id + key]+=1;
                         break;
                 }
                 
@@ -634,7 +634,7 @@ WriteAttributeValue(" ", 8107, Model.ColumnAlign(col), 8108, 26, false);
             WriteLiteral("<!-- SUMMARY -->\r\n");
 #nullable restore
 #line 226 "D:\Workfolders\DashStudio\WebClient\Areas\Controls\Pages\Widget\Grid_Data.cshtml"
-    if(f.HasSummary && Model.Data.Any()){
+    if(features.HasSummary && Model.Data.Any()){
         
 
 #line default

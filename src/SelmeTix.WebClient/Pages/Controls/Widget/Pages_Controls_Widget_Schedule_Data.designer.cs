@@ -230,7 +230,7 @@ WriteAttributeValue("", 1618, styles[r.Id], 1618, 18, false);
                     && Convert.ToDateTime(row["Расписание.Дата"]).Date <= DateTime.Today.AddDays(7)
                     )
                 {
-                    bool add = Convert.ToDateTime(row["Расписание.Дата"]).Date.Add(TimeSpan.Parse(row["Расписание.Окончание"].ToString())) >= DateTime.Now && Convert.ToDateTime(row["Расписание.Дата"]).Date.Add(TimeSpan.Parse(row["Расписание.Начало"].ToString())) <= DateTime.Now;  // Только начавшиеся занятия
+                    bool inProgress = Convert.ToDateTime(row["Расписание.Дата"]).Date.Add(TimeSpan.Parse(row["Расписание.Окончание"].ToString())) >= DateTime.Now && Convert.ToDateTime(row["Расписание.Дата"]).Date.Add(TimeSpan.Parse(row["Расписание.Начало"].ToString())) <= DateTime.Now;  // Только начавшиеся занятия
                     int progress = 0;
                     string lesson_period = "";
                     try
@@ -254,7 +254,7 @@ WriteAttributeValue("", 1618, styles[r.Id], 1618, 18, false);
             WriteAttributeValue("", 2968, "page-table-row", 2968, 14, true);
             WriteAttributeValue(" ", 2982, "page-table-tbody", 2983, 17, true);
             WriteAttributeValue(" ", 2999, j % 2 == 0 ? "even" : "odd", 3000, 29, false);
-            WriteAttributeValue(" ", 3029, add ? "active" : "", 3030, 25, false);
+            WriteAttributeValue(" ", 3029, inProgress ? "active" : "", 3030, 25, false);
             EndWriteAttribute();
             WriteLiteral(">\r\n");
 #nullable restore

@@ -135,11 +135,11 @@ using SelmeTix.Database.Model
 #line 23 "/Pages/Controls/Widget/Value_Data.cshtml"
      if (!Model.Data.IsNullOrEmpty() && Model.Columns.FirstOrDefault() != null)
     {
-        AiDbColumn clmn = Model.Columns.FirstOrDefault();
-        switch (clmn.AggrFunction)
+        AiDbColumn column = Model.Columns.FirstOrDefault();
+        switch (column.AggrFunction)
         {
             case AiDbColumnAggrFunction.Count:
-                Total = Model.Data.Count(r => r[clmn.Name] != null && r[clmn.Name] != DBNull.Value);
+                Total = Model.Data.Count(r => r[column.Name] != null && r[column.Name] != DBNull.Value);
                 break;
             case AiDbColumnAggrFunction.Uniques:
             case AiDbColumnAggrFunction.Avg:
@@ -149,7 +149,7 @@ using SelmeTix.Database.Model
                 break;
             case AiDbColumnAggrFunction.Sum:
             default:
-                Total = AiDbDataSetHelper.Sum(Model.Data, r => r.AsDouble(clmn.Name));
+                Total = AiDbDataSetHelper.Sum(Model.Data, r => r.AsDouble(column.Name));
                 break;
         }
 
