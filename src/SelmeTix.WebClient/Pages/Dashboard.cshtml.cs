@@ -84,15 +84,13 @@ namespace SelmeTix.WebClient.Pages
 
             Dashboard = dashboard;
 
-            var widgets = await _context.DashboardWidgets
+            Widgets = await _context.DashboardWidgets
                  .Include(r => r.Items)
                  .ThenInclude(r => r.SourceQueryItem)
                  .Include(r => r.Query)
                  .Where(r => r.DashboardId == id)
                  .Where(r => r.IsActive && !r.IsDeleted)
                  .ToListAsync();
-
-            Widgets = widgets;
 
             var template = await _context.DashboardTemplates.FirstOrDefaultAsync(r => r.Name == Dashboard.Template && !r.IsDeleted);
             DashboardTemplate = template ?? await _context.DashboardTemplates.FirstOrDefaultAsync(r => r.Name == "default" && !r.IsDeleted) ?? new DashboardTemplate();

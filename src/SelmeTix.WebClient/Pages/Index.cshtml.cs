@@ -24,8 +24,7 @@ namespace SelmeTix.WebClient.Pages
 
         public async Task<IActionResult> OnGetAsync()
         {
-            var dbdashboards = await _context.Dashboards.AnyAsync(r => r.Published && !r.IsDeleted);
-            if (dbdashboards)
+            if (await _context.Dashboards.AnyAsync(r => r.Published && !r.IsDeleted))
             {
                 return RedirectToPage("Dashboard");
             }

@@ -195,8 +195,7 @@ namespace SelmeTix.WebClient.Pages.Ajax
 			var val = item.AggregateColumn(col);
 
 			// The gauge range is fixed at 0 to 100, whatever the value.
-			var res = new { min = 0, max = 100, value = val };
-			return new JsonResult(res);
+			return new JsonResult(new { min = 0, max = 100, value = val });
 		}
 
 		public IActionResult GetChart2Data(WidgetItemViewModel item)
@@ -214,7 +213,6 @@ namespace SelmeTix.WebClient.Pages.Ajax
 			cont.xColumn = item.Columns.FirstOrDefault();
 			var xItem = item.Items.FirstOrDefault();
 			cont.yColumn = item.Columns.Skip(1).FirstOrDefault();
-			var yItem = item.Items.Skip(1).FirstOrDefault();
 
 			cont.zColumn = item.Columns.Skip(2).FirstOrDefault();
 			var zItem = item.Items.Skip(2).FirstOrDefault();
@@ -252,7 +250,7 @@ namespace SelmeTix.WebClient.Pages.Ajax
 			// формат x
 			if (!string.IsNullOrEmpty(xItem.DataFormat))
 			{
-				cont.xaxis = cont.xaxis.Select(x => x = _GetFormattedData(x, xItem.DataFormat)).ToList();
+				cont.xaxis = cont.xaxis.Select(x => _GetFormattedData(x, xItem.DataFormat)).ToList();
 			}
 
 			// формат z
@@ -263,12 +261,10 @@ namespace SelmeTix.WebClient.Pages.Ajax
 					// Series are named from z values, so their names take the z format too.
 					cont.series[sx].name = _GetFormattedData(cont.series[sx].name, zItem.DataFormat).ToString();
 				}
-				cont.zaxis = cont.zaxis.Select(x => x = _GetFormattedData(x, zItem.DataFormat)).ToList();
+				cont.zaxis = cont.zaxis.Select(x => _GetFormattedData(x, zItem.DataFormat)).ToList();
 			}
 
-			var res = new { series = cont.series, xaxis = cont.xaxis };
-			
-			return new JsonResult(res);
+			return new JsonResult(new { series = cont.series, xaxis = cont.xaxis });
 		}
 
 		/// <summary>

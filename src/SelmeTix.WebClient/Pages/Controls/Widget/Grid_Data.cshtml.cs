@@ -477,7 +477,6 @@ WriteAttributeValue("", 4877, publishedEvents, 4877, 12, false);
 #line 163 "D:\Workfolders\DashStudio\WebClient\Areas\Controls\Pages\Widget\Grid_Data.cshtml"
             foreach (var col in sortedColumns)
             {
-				var isAggrColumn = groupedItems.Contains(col);
                 if (groupedItems.Contains(col))
                 {
                 var value = row[col.SourceQueryItem.Name];
