@@ -368,12 +368,12 @@ namespace SelmeTix.WebClient.Pages.Ajax
 
 			foreach (var d in serie.OrderBy(r => r.Key))
 			{
-				var res0 = new Dictionary<object, double?>();
+				var xValues = new Dictionary<object, double?>();
 				foreach (var r in xAxis.OrderBy(r => r.Key.ToSortable()))
 				{
 					// Every x value is pre-seeded with null, so an x with no rows in this series
 					// stays a gap rather than zero.
-					res0[r.Key] = null;
+					xValues[r.Key] = null;
 				}
 				var uniqueValues = new Dictionary<object, List<string>>();
 				var avgCounts = new Dictionary<object, int>();
@@ -381,11 +381,11 @@ namespace SelmeTix.WebClient.Pages.Ajax
 				{
 					if (isSimpleMap || dr[col2.Name].ToString() == d.Value.ToString())
 					{
-						var rt = res0[dr[col1.Name]];
+						var xValue = xValues[dr[col1.Name]];
 						switch (col3.AggrFunction)
 						{
 							case AiDbColumnAggrFunction.None:
-								res0[dr[col1.Name]] = (rt ?? 0) + 1;
+								xValues[dr[col1.Name]] = (xValue ?? 0) + 1;
 								break;
 
 							case AiDbColumnAggrFunction.Uniques:
@@ -400,7 +400,7 @@ namespace SelmeTix.WebClient.Pages.Ajax
 								{
 									break;
 								}
-								res0[dr[col1.Name]] = (rt ?? 0) + 1;
+								xValues[dr[col1.Name]] = (xValue ?? 0) + 1;
 								uniqueValues[dr[col1.Name]].Add(uniqueKey);
 								break;
 
@@ -411,35 +411,35 @@ namespace SelmeTix.WebClient.Pages.Ajax
 									avgCounts[dr[col1.Name]] = 0;
 								}
 								avgCounts[dr[col1.Name]]++;
-								rt = res0[dr[col1.Name]];
-								if (rt == null)
+								xValue = xValues[dr[col1.Name]];
+								if (xValue == null)
 								{
-									res0[dr[col1.Name]] = 0;
+									xValues[dr[col1.Name]] = 0;
 								}
 								// Running mean over the rows seen so far for this x value; values
 								// 2, 4, 9 give 2, then (2*1+4)/2=3, then (3*2+9)/3=5.
-								res0[dr[col1.Name]] = (((res0[dr[col1.Name]] * (avgCounts[dr[col1.Name]] - 1)) + avgVal) / avgCounts[dr[col1.Name]]);
+								xValues[dr[col1.Name]] = (((xValues[dr[col1.Name]] * (avgCounts[dr[col1.Name]] - 1)) + avgVal) / avgCounts[dr[col1.Name]]);
 								break;
 
 							case AiDbColumnAggrFunction.Max:
 								var val = dr.AsDouble(col3.Name);
 								// The first value seeds the comparison with itself.
-								res0[dr[col1.Name]] = Math.Max(val, rt ?? val);
+								xValues[dr[col1.Name]] = Math.Max(val, xValue ?? val);
 								break;
 
                             case AiDbColumnAggrFunction.Min:
                                 var minVal = dr.AsDouble(col3.Name);
-                                res0[dr[col1.Name]] = Math.Min(minVal, rt ?? minVal);
+                                xValues[dr[col1.Name]] = Math.Min(minVal, xValue ?? minVal);
                                 break;
 
                             default:
 								if (col3.DbType == AiDbType.Double)
 								{
-									res0[dr[col1.Name]] = (rt ?? 0) + dr.AsDouble(col3.Name);
+									xValues[dr[col1.Name]] = (xValue ?? 0) + dr.AsDouble(col3.Name);
 								}
 								else
 								{
-									res0[dr[col1.Name]] = (rt ?? 0) + dr.AsInt(col3.Name);
+									xValues[dr[col1.Name]] = (xValue ?? 0) + dr.AsInt(col3.Name);
 								}
 								break;
 						}
@@ -448,16 +448,16 @@ namespace SelmeTix.WebClient.Pages.Ajax
 
 
 				// сортировка по значениям (для Pie)
-				var total = res0.OrderBy(r => r.Key.ToSortable()).Take(topN);
+				var total = xValues.OrderBy(r => r.Key.ToSortable()).Take(topN);
 				if (isSimpleMap)
 				{
 					if(lastItem.Sort == AiDbColumnSort.Asc)
 					{
-						total = res0.OrderBy(r => r.Value.ToSortable()).Take(topN);
+						total = xValues.OrderBy(r => r.Value.ToSortable()).Take(topN);
 					}
                     if (lastItem.Sort == AiDbColumnSort.Desc)
                     {
-                        total = res0.OrderByDescending(r => r.Value.ToSortable()).Take(topN);
+                        total = xValues.OrderByDescending(r => r.Value.ToSortable()).Take(topN);
                     }
 				}
 				JsonObject ser1 = new JsonObject();
@@ -484,15 +484,15 @@ namespace SelmeTix.WebClient.Pages.Ajax
 			{
 				// Orders series by the sum of their data points, with null points counted as 0;
 				// data 1, null, 4 weighs 5.
-				var s1 = (data["series"] as JsonArray).OrderBy(r => _getValueWeight(r)).ToArray();
+				var sortedSeries = (data["series"] as JsonArray).OrderBy(r => _getValueWeight(r)).ToArray();
 				(data["series"] as JsonArray).Clear();
-				data["series"] = new JsonArray(s1);
+				data["series"] = new JsonArray(sortedSeries);
 			}
 			if (!isSimpleMap && lastItem.Sort == AiDbColumnSort.Desc)
 			{
-				var s1 = (data["series"] as JsonArray).OrderByDescending(r => _getValueWeight(r)).ToArray();
+				var sortedSeries = (data["series"] as JsonArray).OrderByDescending(r => _getValueWeight(r)).ToArray();
 				(data["series"] as JsonArray).Clear();
-				data["series"] = new JsonArray(s1);
+				data["series"] = new JsonArray(sortedSeries);
 			}
 
 			return new JsonResult(data);
